@@ -1,0 +1,47 @@
+using System;
+using TELRERIX;
+using TELRERIX.Forms;
+using Newtonsoft.Json;
+
+namespace TELRERIX.Controllers
+{
+    class UserAccountController
+    {
+        static readonly String encryptionpass = "ENCRYPTION_PASSPHRASE_PLACEHOLDER"; // main pass
+        public static string EncryptPassword(string password)
+        {
+            // Every caller uses the same fixed passphrase.
+            return Hash.Encrypt(password, encryptionpass);
+        }
+
+        public static bool UpdatePassword(int primaryID, string profileName, string password)
+        {
+            bool success = false;
+            var payload = new System.Collections.Generic.Dictionary<string, string>();
+            payload.Add("Name", profileName);
+            payload.Add("Password", password);
+            String z = TELRERIX.Data.HttpIO.UpdateUserPassword(primaryID, JsonConvert.SerializeObject(payload));
+            // Any non-empty reply is treated as success, even though the log message says
+            // otherwise.
+            if (z.Length > 0)
+            {
+                Console.WriteLine("Something did not go well");
+                success = true;
+            }
+            return success;
+        }
+
+        public static bool ChangePasswordDialog(int userID, String userProfileName)
+        {
+            FormUserPasswordChange dialog = new FormUserPasswordChange();
+            dialog.StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;
+            // The dialog reads the account from static fields, so set them before ShowDialog.
+            FormUserPasswordChange.AccountName = userProfileName;
+            FormUserPasswordChange.UserID = userID;
+            var result = dialog.ShowDialog();
+            dialog.Close();
+            // Always returns false, whatever the dialog result.
+            return false;
+        }
+    }
+}

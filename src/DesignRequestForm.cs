@@ -1,0 +1,488 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Net;
+using System.Windows.Forms;
+using System.Xml;
+
+namespace TELRERIX
+{
+    public class DesignRequestForm : Form
+    {
+        public static string SqlCommandText = "";
+
+        public static int boty;
+        public static Button submitbutton;
+        public bool closing;
+        private System.ComponentModel.IContainer components;
+        private Panel panel1;
+        Dictionary<string, Control> controls = new Dictionary<string, Control>();
+
+        public DesignRequestForm()
+        {
+            InitializeComponent();
+
+            closing = false;
+            ReadXML("https://www.parts-library.example/cadlibrarian/" + FormDesktop.CurrentCompany + "_Design.xml");
+        }
+
+        public void ReadXML(string filename)
+        {
+            var sy = 10;
+            boty = 10;
+            var sx = 10;
+
+            var dify = 30;
+            var difx = 10;
+            var difyL = 15;
+
+            var doc = new XmlDocument();
+            doc.XmlResolver = null;
+           try
+            {
+                doc.Load(filename);
+            }
+            catch
+            {
+                doc.Load("https://www.parts-library.example/cadlibrarian/Default_Design.xml");
+            }
+
+            var tables = doc.GetElementsByTagName("Section");
+            var frmname = doc.GetElementsByTagName("Part_Request_Form");
+
+            if (frmname[0].Attributes["name"] != null)
+            {
+                var l = new Label();
+                l.Location = new System.Drawing.Point(sx, sy);
+                sy += dify;
+                l.Text = frmname[0].Attributes["name"].Value;
+                l.AutoSize = true;
+                l.Font = new System.Drawing.Font(l.Font.Name, l.Font.Size + 4, System.Drawing.FontStyle.Bold);
+                panel1.Controls.Add(l);
+            }
+
+
+            foreach (XmlNode table in tables)
+            {
+                if (table.Attributes.Count > 0 && table.Attributes["name"] != null)
+                {
+                    var l = new Label();
+                    l.Location = new System.Drawing.Point(sx, sy);
+                    sy += dify;
+                    l.Text = table.Attributes["name"].Value;
+                    l.AutoSize = true;
+                    l.Font = new System.Drawing.Font(l.Font.Name, l.Font.Size + 2, System.Drawing.FontStyle.Bold);
+                    panel1.Controls.Add(l);
+                }
+
+                foreach (XmlNode node in table.ChildNodes)
+                {
+                    if (node.Name == "TextBox")
+                    {
+                        if (node.Attributes["name"] != null)
+                        {
+                            var nameLabel = new Label();
+                            nameLabel.Location = new System.Drawing.Point(sx, sy);
+                            sy += difyL;
+                            nameLabel.Text = node.Attributes["name"].Value;
+                            nameLabel.AutoSize = true;
+                            panel1.Controls.Add(nameLabel);
+                        }
+
+                        var textBox = new TextBox();
+                        textBox.Location = new System.Drawing.Point(sx, sy);
+                        sy += dify;
+                        if (node.Attributes["type"] != null)
+                        {
+                            if (node.Attributes["type"].Value == "image")
+                            {
+                                textBox.KeyDown += new KeyEventHandler(tb_KeyDown);
+
+
+
+                                textBox.ContextMenu = new ContextMenu();
+                                textBox.ContextMenu.MenuItems.Add(new MenuItem("Paste"));
+                                textBox.ContextMenu.MenuItems[0].Click += new EventHandler(PasteClick);
+
+                                textBox.AllowDrop = true;
+                                textBox.DragDrop += new DragEventHandler(tb_DragDrop);
+                                textBox.DragEnter += new DragEventHandler(tb_DragEnter);
+
+                            }
+
+
+                        }
+
+
+                        panel1.Controls.Add(textBox);
+                        if (node.Attributes["sql"] != null)
+                            controls.Add(node.Attributes["sql"].Value, textBox);
+                    }
+
+                    if (node.Name == "ComboBox")
+                    {
+                        if (node.Attributes["name"] != null)
+                        {
+                            var nameLabel = new Label();
+                            nameLabel.Location = new System.Drawing.Point(sx, sy);
+                            sy += difyL;
+                            nameLabel.Text = node.Attributes["name"].Value;
+                            nameLabel.AutoSize = true;
+                            panel1.Controls.Add(nameLabel);
+                        }
+
+                        var cb = new ComboBox();
+                        cb.Location = new System.Drawing.Point(sx, sy);
+                        sy += dify;
+
+                        var selIndex = 0;
+                        string defVal = "";
+                        if (node.Attributes["default"] != null)
+                        {
+                            selIndex = -1;
+                            defVal = node.Attributes["default"].Value;
+                        }
+
+                        var i = 0;
+                        foreach (XmlNode child in node.ChildNodes)
+                        {
+                            if (selIndex == -1 && child.InnerText == defVal)
+                                selIndex = i;
+                            cb.Items.Add(child.InnerText);
+                            i++;
+                        }
+
+                        cb.SelectedIndex = selIndex < 0 ? 0 : selIndex;
+
+                        panel1.Controls.Add(cb);
+                        if (node.Attributes["sql"] != null)
+                            controls.Add(node.Attributes["sql"].Value, cb);
+
+                    }
+
+                    if (node.Name == "CheckBox")
+                    {
+
+                        if (node.Attributes["name"] != null)
+                        {
+                            var nameLabel = new Label();
+                            nameLabel.Location = new System.Drawing.Point(sx, sy);
+                            sy += difyL;
+                            nameLabel.Text = node.Attributes["name"].Value;
+                            nameLabel.AutoSize = true;
+                            panel1.Controls.Add(nameLabel);
+                        }
+
+                        int L = sx;
+                        sx += difx;
+
+                        foreach (XmlNode child in node.ChildNodes)
+                        {
+
+                            var cb = new CheckBox();
+                            cb.Text = child.InnerText;
+                            cb.Location = new System.Drawing.Point(sx, sy);
+                            sy += dify;
+
+                            panel1.Controls.Add(cb);
+                            if (child.Attributes["sql"] != null)
+                                controls.Add(child.Attributes["sql"].Value, cb);
+
+                        }
+
+                        sx = L;
+
+
+                    }
+
+                    if (node.Name == "Button")
+                    {
+                        if (node.Attributes["name"] != null)
+                        {
+                            var nameLabel = new Label();
+                            nameLabel.Location = new System.Drawing.Point(sx, sy);
+                            sy += difyL;
+                            nameLabel.Text = node.Attributes["name"].Value;
+                            nameLabel.AutoSize = true;
+                            panel1.Controls.Add(nameLabel);
+                        }
+
+                        var button = new Button();
+                        button.Location = new System.Drawing.Point(sx, sy);
+                        sy += dify;
+                        if (node.Attributes["type"] != null)
+                        {
+                            if (node.Attributes["type"].Value == "UploadDatasheet")
+                            {
+                                button.Text = "Upload";
+                                button.Click += new EventHandler(b1_Click);
+                            }
+
+                        }
+
+                        panel1.Controls.Add(button);
+                    }
+                }
+
+            }
+
+            {
+                var button = new Button();
+                button.Location = new System.Drawing.Point(sx, sy);
+                button.Text = "Submit";
+                button.Click += new EventHandler(b_Click);
+
+                button.Margin = new Padding(button.Margin.Left, button.Margin.Top, button.Margin.Bottom, button.Margin.Bottom + 5);
+
+                panel1.Controls.Add(button);
+                submitbutton = button;
+                boty = sy + dify;
+            }
+
+            Refresh();
+
+        }
+
+
+        void tb_DragEnter(object sender, DragEventArgs e)
+        {
+            if (e.Data.GetDataPresent(DataFormats.FileDrop))
+                e.Effect = DragDropEffects.Copy;
+
+            if (e.Data.GetDataPresent(DataFormats.Bitmap))
+                e.Effect = DragDropEffects.Copy;
+        }
+
+
+        void tb_DragDrop(object sender, DragEventArgs e)
+        {
+            var textBox = (TextBox)sender;
+            PictureBox pictureBox = new PictureBox();
+            pictureBox.SizeMode = PictureBoxSizeMode.AutoSize;
+            if (e.Data.GetDataPresent(DataFormats.FileDrop))
+            {
+                string[] files = (string[])e.Data.GetData(DataFormats.FileDrop);
+
+                pictureBox.Image = System.Drawing.Image.FromFile(files[0]);
+            }
+            else if (e.Data.GetDataPresent(DataFormats.Bitmap))
+            {
+
+                pictureBox.Image = (System.Drawing.Bitmap)e.Data.GetData(DataFormats.Bitmap);
+
+            }
+
+
+            pictureBox.Location = new System.Drawing.Point(textBox.Location.X, textBox.Location.Y);
+            panel1.Controls.Remove(textBox);
+            panel1.Controls.Add(pictureBox);
+            controls.Add("Screenshot", pictureBox);
+
+
+            submitbutton.Location = new System.Drawing.Point(submitbutton.Location.X, pictureBox.Location.Y + pictureBox.Size.Height + 20);
+
+        }
+
+
+        void PasteClick(object sender, EventArgs e)
+        {
+            var mi = sender as MenuItem;
+            if (mi != null)
+            {
+                var textBox = (TextBox)mi.GetContextMenu().SourceControl;
+
+                if (Clipboard.ContainsImage())
+                {
+                    var pictureBox = new PictureBox();
+                    pictureBox.SizeMode = PictureBoxSizeMode.AutoSize;
+                    pictureBox.Image = Clipboard.GetImage();
+                    pictureBox.Location = new System.Drawing.Point(textBox.Location.X, textBox.Location.Y);
+                    panel1.Controls.Remove(textBox);
+                    panel1.Controls.Add(pictureBox);
+
+                    submitbutton.Location = new System.Drawing.Point(submitbutton.Location.X, pictureBox.Location.Y + pictureBox.Size.Height + 20);
+                }
+            }
+        }
+
+        void tb_KeyDown(object sender, KeyEventArgs e)
+        {
+
+
+
+            if (e.KeyCode == Keys.V && e.Modifiers == Keys.Control)
+            {
+                var textBox = (TextBox)sender;
+
+                if (Clipboard.ContainsImage())
+                {
+                    var pictureBox = new PictureBox();
+                    pictureBox.SizeMode = PictureBoxSizeMode.AutoSize;
+                    pictureBox.Image = Clipboard.GetImage();
+                    pictureBox.Location = new System.Drawing.Point(textBox.Location.X, textBox.Location.Y);
+                    panel1.Controls.Remove(textBox);
+                    panel1.Controls.Add(pictureBox);
+
+                    submitbutton.Location = new System.Drawing.Point(submitbutton.Location.X, pictureBox.Location.Y + pictureBox.Size.Height + 20);
+                }
+
+            }
+
+            base.OnKeyDown(e);
+        }
+
+        void b1_Click(object sender, EventArgs e)
+        {
+            TextBox textBox = (TextBox)controls["ptD"];
+
+            OpenFileDialog of = new OpenFileDialog();
+            if (of.ShowDialog() == DialogResult.OK)
+                using (WebClient client = new WebClient())
+                {
+
+                    client.Credentials = new NetworkCredential("ftp-user", "<ftp-password>");
+                    try
+                    {
+                        FtpWebRequest request1 = (FtpWebRequest)FtpWebRequest.Create("ftp://parts-library.example/Datasheets/" + of.SafeFileName);
+
+                        request1.Credentials = client.Credentials;
+                        request1.Method = WebRequestMethods.Ftp.GetFileSize;
+
+                        try
+                        {
+
+                            FtpWebResponse response = (FtpWebResponse)request1.GetResponse();
+                            var newfileName = string.Format("{0}{1}", Guid.NewGuid(), Path.GetExtension(of.FileName));
+
+                            MessageBox.Show(newfileName);
+
+                            client.UploadFile("ftp://parts-library.example/Datasheets/" + newfileName, WebRequestMethods.Ftp.UploadFile, of.FileName);
+                            textBox.Text = "parts-library.example/TELRERIX/Datasheets/" + newfileName;
+
+
+                        }
+                        catch (WebException ex)
+                        {
+                            FtpWebResponse response = (FtpWebResponse)ex.Response;
+                            if (response.StatusCode == FtpStatusCode.ActionNotTakenFileUnavailable)
+                            {
+                                client.UploadFile("ftp://parts-library.example/Datasheets/" + of.SafeFileName, WebRequestMethods.Ftp.UploadFile, of.FileName);
+                                textBox.Text = "parts-library.example/TELRERIX/Datasheets/" + of.SafeFileName;
+                            }
+                        }
+
+                    }
+                    catch
+                    {
+                        MessageBox.Show("Could not upload file.");
+                    }
+
+                }
+        }
+
+
+        void b_Click(object sender, EventArgs e)
+        {
+            DateTime dateValue = DateTime.Now;
+            string utcDateString = dateValue.ToString("yyyy-MM-dd H:mm:ss");
+
+            var tb = new TextBox();
+            tb.Text = utcDateString;
+            controls.Add("ReqDate", tb);
+
+            tb = new TextBox();
+            tb.Text = FormDesktop.UsersName;
+            controls.Add("ContactName", tb);
+
+            tb = new TextBox();
+            tb.Text = FormDesktop.UsersEmail;
+            controls.Add("ContactEmail", tb);
+
+            tb = new TextBox();
+            tb.Text = FormDesktop.UserCompany;
+            controls.Add("Company", tb);
+
+            tb = new TextBox();
+            tb.Text = "CADL-" + FormDesktop.UserCompany;
+            controls.Add("ReqOrigin", tb);
+
+            var SqlCmd = "INSERT INTO podrequests (";
+            var SqlCmd1 = ") VALUES (";
+
+            var i = 1;
+            int count = controls.Count;
+
+            foreach (KeyValuePair<string, Control> pair in controls)
+            {
+                SqlCmd = SqlCmd + pair.Key;
+                if (pair.Value.GetType() == typeof(TextBox))
+                    SqlCmd1 = SqlCmd1 + "'" + (((TextBox)pair.Value).Text ?? "").Replace("'", "''") + "'";
+
+                if (pair.Value.GetType() == typeof(CheckBox))
+                    SqlCmd1 = SqlCmd1 + "'" + (((CheckBox)pair.Value).Checked ? "YES" : "NO") + "'";
+
+                if (pair.Value.GetType() == typeof(ComboBox))
+                    SqlCmd1 = SqlCmd1 + "'" + (((ComboBox)pair.Value).Text ?? "").Replace("'", "''") + "'";
+
+                if (i != count)
+                {
+                    SqlCmd = SqlCmd + ",";
+                    SqlCmd1 = SqlCmd1 + ",";
+                }
+
+                i++;
+
+            }
+
+            SqlCmd = SqlCmd + SqlCmd1 + ")";
+
+            SqlCommandText = SqlCmd;
+
+            Close();
+        }
+
+        private void DesignRequestForm_KeyDown(object sender, KeyEventArgs e)
+        {
+
+        }
+
+        void DesignRequestForm_Load(object sender, EventArgs e)
+        {
+            if (closing)
+                Close();
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && components != null)
+            {
+                components.Dispose();
+            }
+            base.Dispose(disposing);
+        }
+
+        private void InitializeComponent()
+        {
+            System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(DesignRequestForm));
+            panel1 = new Panel();
+            SuspendLayout();
+            panel1.AutoScroll = true;
+            panel1.Dock = DockStyle.Fill;
+            panel1.Location = new System.Drawing.Point(0, 0);
+            panel1.Name = "panel1";
+            panel1.Size = new System.Drawing.Size(446, 535);
+            panel1.TabIndex = 0;
+            AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
+            AutoScaleMode = AutoScaleMode.Font;
+            ClientSize = new System.Drawing.Size(446, 535);
+            Controls.Add(panel1);
+            Icon = (System.Drawing.Icon)resources.GetObject("$this.Icon");
+            Name = "DesignRequestForm";
+            Text = "Design Request Form";
+            Load += new EventHandler(DesignRequestForm_Load);
+            KeyDown += new KeyEventHandler(DesignRequestForm_KeyDown);
+            ResumeLayout(false);
+        }
+
+    }
+}
