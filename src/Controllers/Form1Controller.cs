@@ -110,9 +110,7 @@ namespace TELRERIX.Controllers
                 return result;
             }
 
-            // A label missing from the table maps to 0, and "0" would then be written as the new
-            // status.
-            request[0]["Status"] = init.GetKeyFromValue("Ready for QC").ToString();
+            request[0]["Status"] = init.GetKeyFromValue("QC - Ready").ToString();
             request[0]["Librarian"] = librarian;
 
             result = RestUpdateDesignCheckout(key, JsonConvert.SerializeObject(request[0]));
@@ -159,9 +157,7 @@ namespace TELRERIX.Controllers
                     string m = "Cannot check out a part that has been cancelled.";
                     MessageBox.Show(m);
                     TELRERIX.Diagnostics.Logger.Log.Warn(m);
-                    // Refusals in this method return true, unlike the design and service methods,
-                    // so callers cannot tell a refusal apart from a successful checkout.
-                    return true;
+                    return result;
                 }
 
                 if (status == statusCodes.GetKeyFromValue("Checked out").ToString())
@@ -169,7 +165,7 @@ namespace TELRERIX.Controllers
                     string m = "Cannot Check out a part that has already been checked out.";
                     MessageBox.Show(m);
                     TELRERIX.Diagnostics.Logger.Log.Warn(m);
-                    return true;
+                    return result;
                 }
             }
 
@@ -183,7 +179,7 @@ namespace TELRERIX.Controllers
                     string m = "Cannot check out a part that has been cancelled.";
                     MessageBox.Show(m);
                     TELRERIX.Diagnostics.Logger.Log.Warn(m);
-                    return true;
+                    return result;
                 }
 
                 if (status == statusCodes.GetKeyFromValue("Checked out").ToString())
@@ -191,7 +187,7 @@ namespace TELRERIX.Controllers
                     string m = "Cannot Check out a part that has already been checked out.";
                     MessageBox.Show(m);
                     TELRERIX.Diagnostics.Logger.Log.Warn(m);
-                    return true;
+                    return result;
                 }
             }
 
@@ -255,12 +251,9 @@ namespace TELRERIX.Controllers
 
         public bool CheckInPartRequest(int key, int component, string user)
         {
-            bool result = false;
-
-            // The server reply is ignored, and this method always returns false.
-            TELRERIX.Data.HttpIO.CheckInPart(key, component, user);
-
-            return result;
+            // An empty reply is success; any text is an error.
+            string z = TELRERIX.Data.HttpIO.CheckInPart(key, component, user);
+            return z.Length == 0;
         }
 
         // ----------------------
@@ -336,7 +329,7 @@ namespace TELRERIX.Controllers
                 return result;
             }
 
-            request[0]["Status"] = init.GetKeyFromValue("Ready for QC").ToString();
+            request[0]["Status"] = init.GetKeyFromValue("QC - Ready").ToString();
             request[0]["Librarian"] = librarian;
 
             result = RestUpdateServiceCheckout(key, JsonConvert.SerializeObject(request[0]));
@@ -366,20 +359,18 @@ namespace TELRERIX.Controllers
         public bool RestUpdateDesignRequestStatus(int key, int status)
         {
             string z = TELRERIX.Data.HttpIO.UpdateDesignRequestStatus(key, status);
-            // A non-empty reply counts as success. An empty string counts as failure, and a null
-            // reply would throw.
+            // An empty reply is success; any text is an error.
             if (z.Length > 0)
             {
-                return true;
+                return false;
             }
-            return false;
+            return true;
         }
 
         public bool RestUpdateDesignCheckout(int key, string payload)
         {
             string z = TELRERIX.Data.HttpIO.UpdateDesignCheckout(key, payload);
-            // Any non-empty reply is parsed and shown as an error, yet the method still returns
-            // true. It returns false only for an empty reply.
+            // Any non-empty reply is an error: it is shown and the method returns false.
             if (z.Length > 0)
             {
                 try
@@ -393,9 +384,9 @@ namespace TELRERIX.Controllers
                     TELRERIX.Diagnostics.Logger.Log.Error(ex.Message);
                     TELRERIX.Diagnostics.Logger.Log.Error(ex.StackTrace);
                 }
-                return true;
+                return false;
             }
-            return false;
+            return true;
         }
 
         public bool RestUpdatePartCheckout(int key, string payload)
@@ -414,9 +405,9 @@ namespace TELRERIX.Controllers
                     TELRERIX.Diagnostics.Logger.Log.Error(ex.Message);
                     TELRERIX.Diagnostics.Logger.Log.Error(ex.StackTrace);
                 }
-                return true;
+                return false;
             }
-            return false;
+            return true;
         }
 
         public bool RestUpdateServiceCheckout(int key, string payload)
@@ -435,39 +426,38 @@ namespace TELRERIX.Controllers
                     TELRERIX.Diagnostics.Logger.Log.Error(ex.Message);
                     TELRERIX.Diagnostics.Logger.Log.Error(ex.StackTrace);
                 }
-                return true;
+                return false;
             }
-            return false;
+            return true;
         }
 
         public bool RestUpdatePartRequestStatus(int key, int status)
         {
             string z = TELRERIX.Data.HttpIO.UpdatePartRequestSchematicStatus(key, status);
-            if (z.Length > 0) { return true; }
-            return false;
+            if (z.Length > 0) { return false; }
+            return true;
         }
 
         public bool RestUpdatePartRequestFootprintStatus(int key, int status)
         {
             string z = TELRERIX.Data.HttpIO.UpdatePartRequestFootprintStatus(key, status);
-            if (z.Length > 0) { return true; }
-            return false;
+            if (z.Length > 0) { return false; }
+            return true;
         }
 
         public bool RestUpdateServiceRequestStatus(int key, int status)
         {
             string z = TELRERIX.Data.HttpIO.UpdateServiceRequestStatus(key, status);
-            if (z.Length > 0) { return true; }
-            return false;
+            if (z.Length > 0) { return false; }
+            return true;
         }
 
         // --------------------
         // Add Information
         public bool RestAddPartRequest(Dictionary<string, string> part)
         {
-            // The backend reply is not examined, so this always reports success.
-            TELRERIX.Data.HttpIO.AddPartRequest(JsonConvert.SerializeObject(part));
-            return true;
+            // The reply holds the new request's number; none means the request was not added.
+            return TELRERIX.Data.HttpIO.AddPartRequest(JsonConvert.SerializeObject(part)).Length > 0;
         }
 
         public void RestAddUser(String user)
@@ -570,12 +560,7 @@ namespace TELRERIX.Controllers
             FormUpdateStatus filter = new FormUpdateStatus();
             filter.StartPosition = FormStartPosition.CenterParent;
 
-            if (componentPart == true)
-            {
-                // Component is set only when true and is never reset, so the static value from an
-                // earlier call can carry over into this one.
-                FormUpdateStatus.Component = 1;
-            }
+            FormUpdateStatus.Component = componentPart ? 1 : 0;
             FormUpdateStatus.isCompanyUser = companyUser;
             FormUpdateStatus.isLogic = schematic;
             FormUpdateStatus.isFootprint = footprint;

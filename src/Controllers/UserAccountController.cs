@@ -21,13 +21,13 @@ namespace TELRERIX.Controllers
             payload.Add("Name", profileName);
             payload.Add("Password", password);
             String z = TELRERIX.Data.HttpIO.UpdateUserPassword(primaryID, JsonConvert.SerializeObject(payload));
-            // Any non-empty reply is treated as success, even though the log message says
-            // otherwise.
+            // An empty reply is success; any text is an error.
             if (z.Length > 0)
             {
                 Console.WriteLine("Something did not go well");
-                success = true;
+                return success;
             }
+            success = true;
             return success;
         }
 
@@ -40,8 +40,7 @@ namespace TELRERIX.Controllers
             FormUserPasswordChange.UserID = userID;
             var result = dialog.ShowDialog();
             dialog.Close();
-            // Always returns false, whatever the dialog result.
-            return false;
+            return result == System.Windows.Forms.DialogResult.OK;
         }
     }
 }

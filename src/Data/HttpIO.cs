@@ -166,7 +166,7 @@ namespace TELRERIX.Data
             string result = string.Empty;
             List<Dictionary<string, string>> results = httpPost(RestEndPointNames.GetEndPointUri(RestEndPointServices.AddPartRequest), part);
             if ((results != null) && (results.Count > 0))
-                result = results[0].ToString();
+                result = results[0]["result"];
             return result;
         }
 
