@@ -27,7 +27,11 @@ namespace TELRERIX.Forms
         public FormUpdateStatus()
         {
             InitializeComponent();
+        }
 
+        // The statics are set after construction, so the choice is built when the dialog shows
+        private void FormUpdateStatus_Load(object sender, System.EventArgs e)
+        {
             // A company user may only approve or cancel a request
             codes = new RequestStatusCodes().RequestStatusCodeList
                 .Where(c => !isCompanyUser || c.Code == RequestStatusCodes.STATUS_APPROVED || c.Code == RequestStatusCodes.STATUS_CANCELLED)
@@ -93,6 +97,7 @@ namespace TELRERIX.Forms
             FormBorderStyle = FormBorderStyle.FixedDialog;
             Name = "FormUpdateStatus";
             Text = "Update Status";
+            Load += new System.EventHandler(FormUpdateStatus_Load);
             ResumeLayout(false);
         }
     }
