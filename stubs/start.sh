@@ -19,7 +19,8 @@ for h in $hosts; do
 done
 
 if [ ! -f "$data/server.crt" ]; then
-    openssl req -x509 -newkey rsa:2048 -nodes -days 3650 -subj "/CN=PartsPortal stand-in CA" \
+    # A name of its own for each CA, since Mono's store keeps the first CA of a name
+    openssl req -x509 -newkey rsa:2048 -nodes -days 3650 -subj "/CN=PartsPortal stand-in CA $(date +%s%N)" \
         -keyout "$data/ca.key" -out "$data/ca.crt" 2>/dev/null
     openssl req -newkey rsa:2048 -nodes -subj "/CN=www.partsportal.example" \
         -keyout "$data/server.key" -out "$data/server.csr" 2>/dev/null
@@ -28,7 +29,7 @@ if [ ! -f "$data/server.crt" ]; then
     openssl x509 -req -in "$data/server.csr" -CA "$data/ca.crt" -CAkey "$data/ca.key" -CAcreateserial \
         -days 3650 -extfile "$data/server.ext" -out "$data/server.crt" 2>/dev/null
     # update-ca-certificates also fills Mono's store through ca-certificates-mono
-    cp "$data/ca.crt" /usr/local/share/ca-certificates/partsportal-standin.crt
+    cp "$data/ca.crt" "/usr/local/share/ca-certificates/partsportal-standin-$(openssl x509 -in "$data/ca.crt" -noout -hash).crt"
     update-ca-certificates >/dev/null 2>&1
 fi
 
