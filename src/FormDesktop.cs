@@ -310,34 +310,16 @@ namespace TELRERIX
 
         private void buttonCheckOut_Click(object sender, EventArgs e)
         {
-            string kind;
-            int key;
-            if (!SelectedRequest(out kind, out key))
-            {
-                return;
-            }
-            bool done;
-            if (kind == "Part")
-            {
-                List<Dictionary<string, string>> rows = ReadRequest(kind, key);
-                if (rows == null)
-                {
-                    return;
-                }
-                done = controller.CheckOutPartRequest(key, account["Name"], rows[0]["LogicRequired"] == "YES", rows[0]["FootprintRequired"] == "YES");
-            }
-            else if (kind == "Design")
-            {
-                done = controller.CheckOutDesignRequest(key, account["Name"]);
-            }
-            else
-            {
-                done = controller.CheckOutServiceRequest(key, account["Name"]);
-            }
-            Report(done, "Request " + key + " is checked out to you.", "Request " + key + " was not checked out.");
+            CheckOutOrIn(true);
         }
 
         private void buttonCheckIn_Click(object sender, EventArgs e)
+        {
+            CheckOutOrIn(false);
+        }
+
+        // A part's logic and footprint flags come from its record
+        private void CheckOutOrIn(bool checkOut)
         {
             string kind;
             int key;
@@ -345,6 +327,7 @@ namespace TELRERIX
             {
                 return;
             }
+            string librarian = account["Name"];
             bool done;
             if (kind == "Part")
             {
@@ -353,19 +336,22 @@ namespace TELRERIX
                 {
                     return;
                 }
-                // 1 logic, 2 footprint, 3 both
-                int component = (rows[0]["LogicRequired"] == "YES" ? 1 : 0) + (rows[0]["FootprintRequired"] == "YES" ? 2 : 0);
-                done = controller.CheckInPartRequest(key, component, account["Name"]);
+                bool logic = rows[0]["LogicRequired"] == "YES";
+                bool footprint = rows[0]["FootprintRequired"] == "YES";
+                // The check-in component is 1 logic, 2 footprint, 3 both
+                done = checkOut ? controller.CheckOutPartRequest(key, librarian, logic, footprint)
+                    : controller.CheckInPartRequest(key, (logic ? 1 : 0) + (footprint ? 2 : 0), librarian);
             }
             else if (kind == "Design")
             {
-                done = controller.CheckInDesignRequest(key, account["Name"]);
+                done = checkOut ? controller.CheckOutDesignRequest(key, librarian) : controller.CheckInDesignRequest(key, librarian);
             }
             else
             {
-                done = controller.CheckInServiceRequest(key, account["Name"]);
+                done = checkOut ? controller.CheckOutServiceRequest(key, librarian) : controller.CheckInServiceRequest(key, librarian);
             }
-            Report(done, "Request " + key + " is checked in and ready for QC.", "Request " + key + " was not checked in.");
+            Report(done, checkOut ? "Request " + key + " is checked out to you." : "Request " + key + " is checked in and ready for QC.",
+                "Request " + key + " was not checked " + (checkOut ? "out." : "in."));
         }
 
         private void buttonUpdateStatus_Click(object sender, EventArgs e)

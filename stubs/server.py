@@ -285,6 +285,13 @@ class Handler(BaseHTTPRequestHandler):
         raise Refused(404, "Not found")
 
 
+class DatasheetFTPHandler(FTPHandler):
+    # The client asks a datasheet's size, to see whether the name is taken, without switching to binary
+    def ftp_SIZE(self, path):
+        self._current_type = "i"
+        return FTPHandler.ftp_SIZE(self, path)
+
+
 def serve(server):
     threading.Thread(target=server.serve_forever, daemon=True).start()
 
@@ -304,9 +311,9 @@ def main():
     authorizer = DummyAuthorizer()
     for user, password in (("<FTP_USER>", "<FTP_PASSWORD>"), ("ftp-user", "<ftp-password>")):
         authorizer.add_user(user, password, os.path.join(DATA, "ftp"), perm="elrw")
-    FTPHandler.authorizer = authorizer
-    FTPHandler.passive_ports = range(30000, 30100)
-    FTPServer(("127.0.0.1", 21), FTPHandler).serve_forever()
+    DatasheetFTPHandler.authorizer = authorizer
+    DatasheetFTPHandler.passive_ports = range(30000, 30100)
+    FTPServer(("127.0.0.1", 21), DatasheetFTPHandler).serve_forever()
 
 
 if __name__ == "__main__":

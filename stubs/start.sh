@@ -15,7 +15,8 @@ if [ -f "$data/server.pid" ] && kill -0 "$(cat "$data/server.pid")" 2>/dev/null;
 fi
 
 for h in $hosts; do
-    grep -qE "^127\.0\.0\.1\s.*\b$h\b" /etc/hosts || echo "127.0.0.1 $h" >> /etc/hosts
+    awk -v h="$h" '$1 == "127.0.0.1" { for (i = 2; i <= NF; i++) if ($i == h) found = 1 } END { exit !found }' /etc/hosts \
+        || echo "127.0.0.1 $h" >> /etc/hosts
 done
 
 if [ ! -f "$data/server.crt" ]; then
@@ -28,8 +29,11 @@ if [ ! -f "$data/server.crt" ]; then
     printf 'subjectAltName=%s\nbasicConstraints=CA:FALSE\nextendedKeyUsage=serverAuth\n' "${san%,}" > "$data/server.ext"
     openssl x509 -req -in "$data/server.csr" -CA "$data/ca.crt" -CAkey "$data/ca.key" -CAcreateserial \
         -days 3650 -extfile "$data/server.ext" -out "$data/server.crt" 2>/dev/null
+fi
+trusted="/usr/local/share/ca-certificates/partsportal-standin-$(openssl x509 -in "$data/ca.crt" -noout -hash).crt"
+if ! cmp -s "$data/ca.crt" "$trusted"; then
     # update-ca-certificates also fills Mono's store through ca-certificates-mono
-    cp "$data/ca.crt" "/usr/local/share/ca-certificates/partsportal-standin-$(openssl x509 -in "$data/ca.crt" -noout -hash).crt"
+    cp "$data/ca.crt" "$trusted"
     update-ca-certificates >/dev/null 2>&1
 fi
 

@@ -131,6 +131,8 @@ namespace TELRERIX.Tests
         public void APartRequestFollowsTheChosenCompanyAndNeedsAManufacturer()
         {
             string partNumber = Ui.Unique("PN");
+            string datasheet = Path.Combine(Path.GetTempPath(), Ui.Unique("sheet") + ".pdf");
+            File.WriteAllText(datasheet, "part datasheet");
             int before = LastPart();
             Ui.Run(() =>
             {
@@ -145,7 +147,8 @@ namespace TELRERIX.Tests
                 Layout(f, "ptPN").Text = partNumber;
                 Ui.ClickText(f, "Submit");
             }),
-            ("PartRequestForm", f => { Layout(f, "ptM").Text = "Acme"; Ui.ClickText(f, "Submit"); }));
+            ("PartRequestForm", f => { Layout(f, "ptM").Text = "Acme"; Ui.ClickText(f, "Upload"); Ui.ClickText(f, "Submit"); }),
+            Ui.ChooseFile(datasheet));
             Assert.Contains("Manufacturer for logic part not specified.", Ui.Messages);
             Assert.Contains("The part request was submitted.", Ui.Messages);
             int key = LastPart();
@@ -156,25 +159,32 @@ namespace TELRERIX.Tests
             Assert.Equal("Normal", part["Priority"]);
             Assert.Equal("YES", part["LogicRequired"]);
             Assert.Equal("0", part["FootprintStatus"]);
+            Assert.Equal("part datasheet", new WebClient().DownloadString("https://" + part["ptD"]));
         }
 
         [Fact]
         public void AServiceRequestSendsItsImage()
         {
             string description = Ui.Unique("service");
+            string datasheet = Path.Combine(Path.GetTempPath(), Ui.Unique("sheet") + ".pdf");
+            File.WriteAllText(datasheet, "service datasheet");
             Ui.Run(() => Menu(Desktop(), "New Service Request..."),
             LogIn("buyer", "buyer-pass"),
             ("ServiceRequestForm", f =>
             {
+                Ui.ClickText(f, "Upload");
                 Layout(f, "Description").Text = description;
                 Ui.Find<PictureBox>(f, "ImageURL_pb").Image = new Bitmap(8, 8);
                 Ui.ClickText(f, "Submit");
-            }));
+            }),
+            Ui.ChooseFile(datasheet));
             Dictionary<string, string> service = controller.RestGetRequestService(NumberIn(Ui.Messages.Single()).ToString()).Single();
             Assert.Equal(description, service["Description"]);
             Assert.Equal("1", service["Status"]);
             Assert.Equal("CADL-Globex Industries", service["ReqOrigin"]);
             Assert.Equal("", service["ImageURL2"]);
+            Assert.Equal("vendor.example/TELRERIX/Datasheets/" + Path.GetFileName(datasheet), service["ptD"]);
+            Assert.Equal("service datasheet", new WebClient().DownloadString("https://www.partsportal.example/cadlibrarian/Datasheets/" + Path.GetFileName(datasheet)));
             byte[] image = new WebClient().DownloadData(service["ImageURL"]);
             Assert.Equal(new byte[] { 0xFF, 0xD8 }, image.Take(2));
         }

@@ -49,7 +49,7 @@ namespace TELRERIX.Tests
                             Messages.Add(MessageText(top));
                             top.Close();
                         }
-                        else if (queue.Count > 0 && queue.Peek().form == top.Name)
+                        else if (queue.Count > 0 && (queue.Peek().form == top.Name || queue.Peek().form == top.GetType().Name))
                         {
                             // Posted, so a dialog that the step opens does not stop this timer
                             Action<Form> act = queue.Dequeue().act;
@@ -134,6 +134,16 @@ namespace TELRERIX.Tests
                 yield return c;
                 foreach (Control inner in All(c)) yield return inner;
             }
+        }
+
+        // Answers Mono's file dialog with the given file
+        public static (string, Action<Form>) ChooseFile(string path)
+        {
+            return ("DialogForm", f =>
+            {
+                All(f).OfType<ComboBox>().First(c => c.Visible && c.DropDownStyle == ComboBoxStyle.DropDown).Text = path;
+                ClickText(f, "Open");
+            });
         }
 
         public static T Field<T>(object target, string name)

@@ -631,8 +631,11 @@ namespace TELRERIX.Data
                     }
 
                     // Retreive the response and get it set up to read.
-                    WebResponse response = request.GetResponse();
-                    Logger.Log.Info("File upload results: " + response.ToString());
+                    // Closed, or the connection stays taken and later requests to the host wait for it
+                    using (WebResponse response = request.GetResponse())
+                    {
+                        Logger.Log.Info("File upload results: " + response.ToString());
+                    }
                 }
                 catch (Exception ex)
                 {
