@@ -18,6 +18,7 @@ import sys
 import threading
 import uuid
 from http.server import BaseHTTPRequestHandler, ThreadingHTTPServer
+from urllib.parse import unquote
 
 from pyftpdlib.authorizers import DummyAuthorizer
 from pyftpdlib.handlers import FTPHandler
@@ -134,6 +135,11 @@ def check_in(key, component, user):
     return update("requests", key, ready, ready)
 
 
+def update_row(table, body):
+    values = json.loads(body)
+    return update(table, values.get("Id"), values, TABLES[table])
+
+
 def design_insert(sql):
     # DesignRequestForm builds this statement itself; only that one statement is run
     if not re.match(r"\s*INSERT\s+INTO\s+podrequests\s*\(", sql, re.I):
@@ -200,14 +206,11 @@ ROUTES = [
                          ["Status", "FootprintStatus"])),
     ("PUT", r"v1/request/part/checkin/key/(\d+)/component/(\d+)/user/(.*)",
      lambda m, b: check_in(m.group(1), int(m.group(2)), m.group(3))),
-    ("PUT", r"requests/update", lambda m, b: update("requests", json.loads(b).get("Id"), json.loads(b), TABLES["requests"])),
-    ("PUT", r"request/design/update",
-     lambda m, b: update("podrequests", json.loads(b).get("Id"), json.loads(b), TABLES["podrequests"])),
-    ("POST", r"requests/service/update",
-     lambda m, b: update("services", json.loads(b).get("Id"), json.loads(b), TABLES["services"]) or []),
+    ("PUT", r"requests/update", lambda m, b: update_row("requests", b)),
+    ("PUT", r"request/design/update", lambda m, b: update_row("podrequests", b)),
+    ("POST", r"requests/service/update", lambda m, b: update_row("services", b) or []),
     ("GET", r"companies", lambda m, b: rows("SELECT * FROM companies ORDER BY Id")),
     ("GET", r"app/telrerix/version", lambda m, b: [{"Value": APP_VERSION}]),
-    ("POST", r"Images/upload", lambda m, b: keep("Images", uuid.uuid4().hex, m.raw)),
 ]
 
 
@@ -228,13 +231,6 @@ def serve_file(folder, name):
         return f.read()
 
 
-class Match(object):
-    """A route's match, with the raw request body for the uploads."""
-    def __init__(self, match, raw):
-        self.group = match.group
-        self.raw = raw
-
-
 class Handler(BaseHTTPRequestHandler):
     protocol_version = "HTTP/1.1"
 
@@ -242,7 +238,6 @@ class Handler(BaseHTTPRequestHandler):
         sys.stderr.write("%s %s\n" % (self.command, fmt % args))
 
     def handle_any(self):
-        from urllib.parse import unquote
         length = int(self.headers.get("Content-Length") or 0)
         raw = self.rfile.read(length) if length else b""
         path = unquote(self.path.split("?")[0])
@@ -270,6 +265,9 @@ class Handler(BaseHTTPRequestHandler):
         m = re.match(r"/portal/PHP/(Datasheets|Images)/upload/(.+)$", path)
         if m and self.command == "POST":
             return keep(m.group(1), m.group(2), raw)
+        # The attachment of a design quote, kept as it came, under a name of its own
+        if path == "/partsportal/PHP/Images/upload" and self.command == "POST":
+            return keep("Images", uuid.uuid4().hex, raw)
         m = re.match(r"/(?:cadlibrarian/Datasheets|library/Images)/(.+)$", path)
         if m:
             return serve_file(UPLOADS["Datasheets" if path.startswith("/cadlibrarian/") else "Images"], m.group(1))
@@ -281,7 +279,7 @@ class Handler(BaseHTTPRequestHandler):
             for method, pattern, handler in ROUTES:
                 m = re.match(pattern + "$", rest)
                 if m and method == self.command:
-                    return handler(Match(m, raw), raw.decode("utf-8"))
+                    return handler(m, raw.decode("utf-8"))
         raise Refused(404, "Not found")
 
 
