@@ -12,8 +12,6 @@ namespace TELRERIX.Forms
         public static string AccountName;
         public static int UserID;
         private Label labelAccount;
-        private Label labelPassword;
-        private Label labelConfirm;
         private TextBox textPassword;
         private TextBox textConfirm;
         private Button buttonOK;
@@ -42,44 +40,27 @@ namespace TELRERIX.Forms
 
         private void InitializeComponent()
         {
+            int y = 35;
             labelAccount = new Label();
-            labelPassword = new Label();
-            labelConfirm = new Label();
-            textPassword = new TextBox();
-            textConfirm = new TextBox();
             buttonOK = new Button();
             buttonCancel = new Button();
             SuspendLayout();
             labelAccount.Location = new System.Drawing.Point(15, 10);
             labelAccount.AutoSize = true;
-            labelPassword.Location = new System.Drawing.Point(15, 35);
-            labelPassword.AutoSize = true;
-            labelPassword.Text = "New password";
-            textPassword.Location = new System.Drawing.Point(15, 50);
-            textPassword.Name = "textPassword";
-            textPassword.Width = 200;
+            textPassword = FieldStack.Add(this, "New password", "textPassword", ref y);
             textPassword.UseSystemPasswordChar = true;
-            labelConfirm.Location = new System.Drawing.Point(15, 80);
-            labelConfirm.AutoSize = true;
-            labelConfirm.Text = "Confirm new password";
-            textConfirm.Location = new System.Drawing.Point(15, 95);
-            textConfirm.Name = "textConfirm";
-            textConfirm.Width = 200;
+            textConfirm = FieldStack.Add(this, "Confirm new password", "textConfirm", ref y);
             textConfirm.UseSystemPasswordChar = true;
             buttonOK.Location = new System.Drawing.Point(15, 130);
             buttonOK.Name = "buttonOK";
             buttonOK.Text = "OK";
             buttonOK.Click += new System.EventHandler(buttonOK_Click);
-            buttonCancel.Location = new System.Drawing.Point(140, 130);
+            buttonCancel.Location = new System.Drawing.Point(190, 130);
             buttonCancel.Name = "buttonCancel";
             buttonCancel.Text = "Cancel";
             buttonCancel.DialogResult = DialogResult.Cancel;
-            ClientSize = new System.Drawing.Size(235, 170);
+            ClientSize = new System.Drawing.Size(285, 170);
             Controls.Add(labelAccount);
-            Controls.Add(labelPassword);
-            Controls.Add(textPassword);
-            Controls.Add(labelConfirm);
-            Controls.Add(textConfirm);
             Controls.Add(buttonOK);
             Controls.Add(buttonCancel);
             AcceptButton = buttonOK;
