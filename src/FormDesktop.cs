@@ -480,7 +480,7 @@ namespace TELRERIX
             labelRequestStatus.Margin = new Padding(3, 8, 3, 3);
             toolPanel.Controls.AddRange(new Control[] { comboCompany, comboKind, textNumber, buttonOpen, buttonSave, buttonCheckOut, buttonCheckIn, buttonUpdateStatus, labelRequestStatus });
             toolPanel.Dock = DockStyle.Top;
-            toolPanel.Height = 34;
+            toolPanel.AutoSize = true;
             toolPanel.Name = "toolPanel";
             toolPanel.Enabled = false;
             // 

@@ -268,6 +268,7 @@ namespace TELRERIX.Tests
                 Ui.Click(desktop, "buttonSave");
                 Ui.Click(desktop, "buttonCheckOut");
                 labels.Add(status.Text);
+                Assert.True(Ui.Find<FlowLayoutPanel>(desktop, "toolPanel").ClientRectangle.Contains(status.Bounds));
             },
             LogIn("librarian", "librarian-pass"),
             ("FormUpdateStatus", f => { Ui.Find<ComboBox>(f, "comboStatus").SelectedItem = "RELEASED"; Ui.Click(f, "buttonOK"); }),
@@ -314,6 +315,7 @@ namespace TELRERIX.Tests
             LogIn(name, "old"),
             ("FormUserPasswordChange", f =>
             {
+                Assert.Equal("Account: " + name, Ui.Field<Label>(f, "labelAccount").Text);
                 Ui.Find<TextBox>(f, "textPassword").Text = "new";
                 Ui.Find<TextBox>(f, "textConfirm").Text = "typo";
                 Ui.Click(f, "buttonOK");

@@ -20,6 +20,11 @@ namespace TELRERIX.Forms
         public FormUserPasswordChange()
         {
             InitializeComponent();
+        }
+
+        // The statics are set after construction, so the account is named when the dialog shows
+        private void FormUserPasswordChange_Load(object sender, System.EventArgs e)
+        {
             labelAccount.Text = "Account: " + AccountName;
         }
 
@@ -68,6 +73,7 @@ namespace TELRERIX.Forms
             FormBorderStyle = FormBorderStyle.FixedDialog;
             Name = "FormUserPasswordChange";
             Text = "Change Password";
+            Load += new System.EventHandler(FormUserPasswordChange_Load);
             ResumeLayout(false);
         }
     }
