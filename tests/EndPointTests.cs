@@ -29,12 +29,13 @@ namespace TELRERIX.Tests
             WithAddresses(() =>
             {
                 new RestEndPointNames("HTTP", "Parts.Example", "api/V2");
-                Assert.Equal("http://parts.example/api/v2/v1/user/auth", RestEndPointNames.GetEndPointUri(RestEndPointServices.V1_UserAuthentication));
+                // The host is lowercased; the path keeps its case, as the default path has it
+                Assert.Equal("http://parts.example/api/V2/v1/user/auth", RestEndPointNames.GetEndPointUri(RestEndPointServices.V1_UserAuthentication));
                 // An unknown protocol and empty arguments keep what is there
                 new RestEndPointNames("ftp", "", "");
-                Assert.Equal("http://parts.example/api/v2/", RestEndPointNames.GetEndPointBaseUri());
-                new RestEndPointNames("https", "h", "/root/");
-                Assert.Equal("https://h/root/", RestEndPointNames.GetEndPointBaseUri());
+                Assert.Equal("http://parts.example/api/V2/", RestEndPointNames.GetEndPointBaseUri());
+                new RestEndPointNames("https", "h", "/partsportal/PHP/");
+                Assert.Equal("https://h/partsportal/PHP/", RestEndPointNames.GetEndPointBaseUri());
                 Assert.Equal("https://h/cadlibrarian/Acme_Service.xml", RestEndPointNames.GetServiceRequestFileName("Acme_Service.xml"));
             });
         }

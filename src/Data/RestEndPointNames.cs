@@ -45,13 +45,13 @@ namespace TELRERIX.Data
                 // insert it in the url member
                 if (serviceUri.StartsWith("/"))
                 {
-                    // The path is lowercased as a whole. The endpoint paths added later keep their
-                    // case, so "Images/upload" is sent with a capital I.
-                    m_serviceUri = serviceUri.ToLower();
+                    // The path keeps its case, as the default "/partsportal/PHP/" needs; only the
+                    // host is lowercased.
+                    m_serviceUri = serviceUri;
                 }
                 else
                 {
-                    m_serviceUri = "/" + serviceUri.ToLower();
+                    m_serviceUri = "/" + serviceUri;
                 }
 
                 // if the url doesn't end with the service URI character, make sure it 
