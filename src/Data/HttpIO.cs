@@ -266,8 +266,9 @@ namespace TELRERIX.Data
         {
             Logger.Log.Debug("Process login.");
             string endPoint = RestEndPointNames.GetEndPointUri(RestEndPointServices.Login);
-            endPoint += "/" + Uri.EscapeDataString(user ?? string.Empty) + "/pass/" + Uri.EscapeDataString(password ?? string.Empty);
-            return httpGet(endPoint);
+            // The credentials go in the request body, never in the address, where logs keep them
+            var credentials = new Dictionary<string, string> { { "Name", user ?? string.Empty }, { "Password", password ?? string.Empty } };
+            return httpPostJsonWithReturn(endPoint, JsonConvert.SerializeObject(credentials));
         }
 
         /// <summary>
