@@ -40,6 +40,8 @@ namespace TELRERIX.Controllers
             FormUserPasswordChange.UserID = userID;
             var result = dialog.ShowDialog();
             dialog.Close();
+            // Close does not dispose a form shown with ShowDialog
+            dialog.Dispose();
             return result == System.Windows.Forms.DialogResult.OK;
         }
     }
