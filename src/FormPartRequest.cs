@@ -189,13 +189,13 @@ namespace TELRERIX
 
                         //check if it has a default value specified
                         var defIndex = 0;
-                        // Only the presence of the default attribute is checked. The item found is
-                        // the first one whose text starts with "Normal", ignoring case. If nothing
-                        // matches, FindString gives -1 and no item is selected.
+                        // The item found is the one whose text is the default attribute's value,
+                        // ignoring case. If nothing matches, FindStringExact gives -1 and no item
+                        // is selected.
                         if (child_ctl.Attributes["default"] != null)
                         {
                             // -1 if not found
-                            defIndex = tb.FindString("Normal");
+                            defIndex = tb.FindStringExact(child_ctl.Attributes["default"].Value);
                             if (defIndex >= 0)
                             {
                                 tb.SelectedIndex = defIndex;
@@ -290,7 +290,7 @@ namespace TELRERIX
                 parent.Location = new System.Drawing.Point( x, y );
                 parent.Text = "Submit";
                 parent.Click += new System.EventHandler(this.b_Click);
-                parent.Margin = new System.Windows.Forms.Padding(parent.Margin.Left, parent.Margin.Top, parent.Margin.Bottom, parent.Margin.Bottom + 5);
+                parent.Margin = new System.Windows.Forms.Padding(parent.Margin.Left, parent.Margin.Top, parent.Margin.Right, parent.Margin.Bottom + 5);
                 this.panel1.Controls.Add(parent);
                 this.Refresh();
             }
