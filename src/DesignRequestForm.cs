@@ -232,7 +232,7 @@ namespace TELRERIX
                 button.Text = "Submit";
                 button.Click += new EventHandler(b_Click);
 
-                button.Margin = new Padding(button.Margin.Left, button.Margin.Top, button.Margin.Bottom, button.Margin.Bottom + 5);
+                button.Margin = new Padding(button.Margin.Left, button.Margin.Top, button.Margin.Right, button.Margin.Bottom + 5);
 
                 panel1.Controls.Add(button);
                 submitbutton = button;
@@ -263,7 +263,16 @@ namespace TELRERIX
             {
                 string[] files = (string[])e.Data.GetData(DataFormats.FileDrop);
 
-                pictureBox.Image = System.Drawing.Image.FromFile(files[0]);
+                // A copy, so the file is not held open
+                try
+                {
+                    using (System.Drawing.Image dropped = System.Drawing.Image.FromFile(files[0])) pictureBox.Image = new System.Drawing.Bitmap(dropped);
+                }
+                catch (OutOfMemoryException)
+                {
+                    MessageBox.Show("The dropped file is not an image.");
+                    return;
+                }
             }
             else if (e.Data.GetDataPresent(DataFormats.Bitmap))
             {
@@ -352,6 +361,7 @@ namespace TELRERIX
                         {
 
                             FtpWebResponse response = (FtpWebResponse)request1.GetResponse();
+                            response.Close();
                             var newfileName = string.Format("{0}{1}", Guid.NewGuid(), Path.GetExtension(of.FileName));
 
                             MessageBox.Show(newfileName);
@@ -368,6 +378,10 @@ namespace TELRERIX
                             {
                                 client.UploadFile("ftp://parts-library.example/Datasheets/" + of.SafeFileName, WebRequestMethods.Ftp.UploadFile, of.FileName);
                                 textBox.Text = "parts-library.example/TELRERIX/Datasheets/" + of.SafeFileName;
+                            }
+                            else
+                            {
+                                MessageBox.Show("Could not upload file.");
                             }
                         }
 
@@ -388,23 +402,23 @@ namespace TELRERIX
 
             var tb = new TextBox();
             tb.Text = utcDateString;
-            controls.Add("ReqDate", tb);
+            controls["ReqDate"] = tb;
 
             tb = new TextBox();
             tb.Text = FormDesktop.UsersName;
-            controls.Add("ContactName", tb);
+            controls["ContactName"] = tb;
 
             tb = new TextBox();
             tb.Text = FormDesktop.UsersEmail;
-            controls.Add("ContactEmail", tb);
+            controls["ContactEmail"] = tb;
 
             tb = new TextBox();
             tb.Text = FormDesktop.UserCompany;
-            controls.Add("Company", tb);
+            controls["Company"] = tb;
 
             tb = new TextBox();
             tb.Text = "CADL-" + FormDesktop.UserCompany;
-            controls.Add("ReqOrigin", tb);
+            controls["ReqOrigin"] = tb;
 
             var SqlCmd = "INSERT INTO podrequests (";
             var SqlCmd1 = ") VALUES (";
@@ -423,6 +437,10 @@ namespace TELRERIX
 
                 if (pair.Value.GetType() == typeof(ComboBox))
                     SqlCmd1 = SqlCmd1 + "'" + (((ComboBox)pair.Value).Text ?? "").Replace("'", "''") + "'";
+
+                // A dropped screenshot is sent as an image file; its address is the value
+                if (pair.Value.GetType() == typeof(PictureBox))
+                    SqlCmd1 = SqlCmd1 + "'" + FormServiceRequest.uploadimage((PictureBox)pair.Value).Replace("'", "''") + "'";
 
                 if (i != count)
                 {

@@ -117,9 +117,9 @@ namespace TELRERIX
                             {
                                 // The sql value becomes the key in SubmittedValues. Dictionary.Add
                                 // throws on a repeated key, so each sql value must be unique in
-                                // the template and must not match the keys that b_Click adds
-                                // itself: ReqDate, ContactName, ContactEmail, Company, ReqOrigin,
-                                // ImageURL and ImageURL2.
+                                // the template. The keys that b_Click sets itself replace an input
+                                // of the same name: ReqDate, ContactName, ContactEmail, Company,
+                                // ReqOrigin, ImageURL and ImageURL2.
                                 controls.Add((node.Attributes["sql"]).Value, tb1);
                             }
                         }
@@ -262,7 +262,7 @@ namespace TELRERIX
                 b.Text = "Submit";
                 b.Click += new EventHandler(b_Click);
                 submitbutton = b;
-                b.Margin =new Padding(b.Margin.Left, b.Margin.Top, b.Margin.Bottom,b.Margin.Bottom+5);
+                b.Margin =new Padding(b.Margin.Left, b.Margin.Top, b.Margin.Right,b.Margin.Bottom+5);
                 this.panel1.Controls.Add(b);
                 
                 this.Refresh();
@@ -287,8 +287,17 @@ namespace TELRERIX
                 string[] imgpath = (string[])e.Data.GetData(DataFormats.FileDrop);
                 PictureBox pb1 = (PictureBox)panel1.Controls[tb.Name+"_pb"];
                 // Only the first dropped file is shown, and its path goes into the text box. A
-                // dropped bitmap updates the preview but leaves the text unchanged.
-                pb1.Image=System.Drawing.Image.FromFile(imgpath[0]);
+                // dropped bitmap updates the preview but leaves the text unchanged. The preview
+                // is a copy, so the file is not held open.
+                try
+                {
+                    using (Image dropped = System.Drawing.Image.FromFile(imgpath[0])) pb1.Image = new Bitmap(dropped);
+                }
+                catch (OutOfMemoryException)
+                {
+                    MessageBox.Show("The dropped file is not an image.");
+                    return;
+                }
                 tb.Text = imgpath[0];
             }
             else if (e.Data.GetDataPresent(DataFormats.Bitmap))
@@ -347,25 +356,25 @@ namespace TELRERIX
                         // A GetFileSize reply means a file with this name already exists, so the
                         // upload goes under a fresh GUID name with the original extension
                         // ("spec.pdf" becomes "<guid>.pdf") and leaves the existing file
-                        // untouched. Here the field's text is replaced, whereas the other branch
-                        // appends with ';'.
+                        // untouched. Both branches append the link to the field with ';'.
                         FtpWebRequest fileinfo = (FtpWebRequest)WebRequest.Create("ftp://vendor.example/Datasheets/" + op.SafeFileName);
                         fileinfo.Credentials = request.Credentials;
                         fileinfo.Method = WebRequestMethods.Ftp.GetFileSize;
                         try
                         {
                             FtpWebResponse response = (FtpWebResponse)fileinfo.GetResponse();
+                            response.Close();
                             String text = String.Format("{0}{1}", Guid.NewGuid(), Path.GetExtension(op.FileName));
                             request.UploadFile("ftp://vendor.example/Datasheets/" + text,WebRequestMethods.Ftp.UploadFile, op.FileName);
-                            tb.Text = "vendor.example/TELRERIX/Datasheets/" + text;
+                            tb.Text = (tb.Text == "" ? "" : tb.Text + ";") + "vendor.example/TELRERIX/Datasheets/" + text;
                         }
                         catch (WebException ex)
                         {
                             FtpWebResponse response = (FtpWebResponse)ex.Response;
 
                             // Status 550 means the name is free, so the file keeps its original
-                            // name. Any other status code leaves the field unchanged and shows no
-                            // message.
+                            // name. Any other status code leaves the field unchanged and says the
+                            // file was not uploaded.
                             if (response.StatusCode ==
                                 FtpStatusCode.ActionNotTakenFileUnavailable)
                             {
@@ -379,6 +388,10 @@ namespace TELRERIX
                                     tb.Text = tb.Text + ";" + "vendor.example/TELRERIX/Datasheets/" + op.SafeFileName;
                                 }
                             }
+                            else
+                            {
+                                MessageBox.Show("Could not upload file.");
+                            }
                         }
                     }
                     catch
@@ -391,7 +404,7 @@ namespace TELRERIX
             }
         }
         
-        String uploadimage(PictureBox pb)
+        internal static String uploadimage(PictureBox pb)
         {
             if (pb.Image == null) { TELRERIX.Diagnostics.Logger.Log.Error("Service request does not have the image."); return string.Empty; }
             String image_path = Path.GetTempFileName();
@@ -404,6 +417,7 @@ namespace TELRERIX
             TELRERIX.Diagnostics.Logger.Log.Info(String.Format("Uploading Image {0}", filename));
             String url = "https://www.vendor.example/portal/PHP/Images/upload/" + filename;
             FormDesktop.httpPostFile(url,  image_path);
+            File.Delete(image_path);
             TELRERIX.Diagnostics.Logger.Log.Info(String.Format("URL: {0}", "https://www.vendor.example/library/Images/" + filename));
             // The public address uses a different path from the upload address but the same file
             // name. If there is no image, an empty string is returned.
@@ -417,19 +431,19 @@ namespace TELRERIX
             String da = my.ToString("yyyy-MM-dd H:mm:ss");
             TextBox t1 = new TextBox();
             t1.Text = da;
-            controls.Add("ReqDate",t1);
+            controls["ReqDate"] = t1;
             t1 = new TextBox();
             t1.Text = FormDesktop.UsersName;
-            controls.Add("ContactName", t1);
+            controls["ContactName"] = t1;
             t1 = new TextBox();
             t1.Text = FormDesktop.UsersEmail;
-            controls.Add("ContactEmail", t1);
+            controls["ContactEmail"] = t1;
             t1 = new TextBox();
             t1.Text = FormDesktop.CurrentCompany;
-            controls.Add("Company", t1);
+            controls["Company"] = t1;
             t1 = new TextBox();
             t1.Text = "CADL-" + FormDesktop.CurrentCompany;
-            controls.Add("ReqOrigin", t1);
+            controls["ReqOrigin"] = t1;
             // The preview is cleared once its image has been sent.
             if (panel1.Controls.ContainsKey("ImageURL_pb"))
             {
@@ -437,7 +451,7 @@ namespace TELRERIX
                 PictureBox pb = (PictureBox)panel1.Controls["ImageURL_pb"];
                 t.Text = uploadimage(pb);
                 pb.Image=null;
-                controls.Add("ImageURL",t);
+                controls["ImageURL"] = t;
             }
             if (panel1.Controls.ContainsKey("ImageURL2_pb"))
             {
@@ -445,7 +459,7 @@ namespace TELRERIX
                 PictureBox pb = (PictureBox)panel1.Controls["ImageURL2_pb"];
                 t.Text = uploadimage(pb);
                 pb.Image = null;
-                controls.Add("ImageURL2", t);
+                controls["ImageURL2"] = t;
             }
             SubmittedValues = new Dictionary<string, string>();
             foreach (KeyValuePair<string, Control> entry in controls)

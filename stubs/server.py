@@ -43,7 +43,7 @@ TABLES = {
     # design requests: the ones DesignRequestForm inserts and the design quotes
     "podrequests": ["Status", "Librarian", "ReqDate", "ContactName", "ContactEmail", "Company", "ReqOrigin",
                     "ProjectName", "Description", "SchematicRequired", "LayoutRequired", "Priority", "ptD", "ContactCompanyName", "ContactTelephone",
-                    "Attachment"],
+                    "Attachment", "Screenshot"],
 }
 STATUS_CODES = [(1, "Requested"), (2, "Hold for Info"), (3, "Checked out"), (4, "QC - Ready"),
                 (5, "QC - Reviewing"), (6, "QC - OK"), (7, "QC - Changes Required"), (8, "Released"),

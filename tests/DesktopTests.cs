@@ -55,6 +55,20 @@ namespace TELRERIX.Tests
             return Ui.Field<Dictionary<string, Control>>(form, "controls")[sql];
         }
 
+        // Drops the file on the field, as a drag from a file manager does
+        static void Drop(Form form, Control field, string file)
+        {
+            form.GetType().GetMethod("tb_DragDrop", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form, new object[] { field,
+                new DragEventArgs(new DataObject(DataFormats.FileDrop, new[] { file }), 0, 0, 0, DragDropEffects.Copy, DragDropEffects.Copy) });
+        }
+
+        static string NotAnImage()
+        {
+            string file = Path.Combine(Path.GetTempPath(), Ui.Unique("notes") + ".txt");
+            File.WriteAllText(file, "not an image");
+            return file;
+        }
+
         // The newest part request's number, found by probing, since adding one does not return it
         int LastPart()
         {
@@ -172,18 +186,28 @@ namespace TELRERIX.Tests
             LogIn("buyer", "buyer-pass"),
             ("ServiceRequestForm", f =>
             {
+                // The second upload of the same name goes under a new name, beside the first
                 Ui.ClickText(f, "Upload");
+                Ui.ClickText(f, "Upload Another");
                 Layout(f, "Description").Text = description;
-                Ui.Find<PictureBox>(f, "ImageURL_pb").Image = new Bitmap(8, 8);
+                Drop(f, Ui.Find<TextBox>(f, "ImageURL"), NotAnImage());
+                // An image that cannot be saved stops the first Submit; the second, with a good image, is sent
+                PictureBox preview = Ui.Find<PictureBox>(f, "ImageURL_pb");
+                Bitmap unsaved = new Bitmap(8, 8);
+                preview.Image = unsaved;
+                unsaved.Dispose();
+                Assert.Throws<ArgumentException>(() => Ui.ClickText(f, "Submit"));
+                preview.Image = new Bitmap(8, 8);
                 Ui.ClickText(f, "Submit");
             }),
-            Ui.ChooseFile(datasheet));
-            Dictionary<string, string> service = controller.RestGetRequestService(NumberIn(Ui.Messages.Single()).ToString()).Single();
+            Ui.ChooseFile(datasheet), Ui.ChooseFile(datasheet));
+            Assert.Equal("The dropped file is not an image.", Ui.Messages.First());
+            Dictionary<string, string> service = controller.RestGetRequestService(NumberIn(Ui.Messages.Last()).ToString()).Single();
             Assert.Equal(description, service["Description"]);
             Assert.Equal("1", service["Status"]);
             Assert.Equal("CADL-Globex Industries", service["ReqOrigin"]);
             Assert.Equal("", service["ImageURL2"]);
-            Assert.Equal("vendor.example/TELRERIX/Datasheets/" + Path.GetFileName(datasheet), service["ptD"]);
+            Assert.Matches("^vendor.example/TELRERIX/Datasheets/" + Path.GetFileName(datasheet) + ";vendor.example/TELRERIX/Datasheets/[0-9a-f-]{36}.pdf$", service["ptD"]);
             Assert.Equal("service datasheet", new WebClient().DownloadString("https://www.partsportal.example/cadlibrarian/Datasheets/" + Path.GetFileName(datasheet)));
             byte[] image = new WebClient().DownloadData(service["ImageURL"]);
             Assert.Equal(new byte[] { 0xFF, 0xD8 }, image.Take(2));
@@ -194,6 +218,11 @@ namespace TELRERIX.Tests
         {
             string project = Ui.Unique("project");
             List<string> browsed = new List<string>();
+            // A company's layout may add a screenshot field
+            string layout = Path.Combine(Path.GetTempPath(), Ui.Unique("layout") + ".xml");
+            File.WriteAllText(layout, "<Part_Request_Form name=\"Screenshot\"><Section><TextBox name=\"Screenshot\" type=\"image\" /></Section></Part_Request_Form>");
+            string screenshot = Path.Combine(Path.GetTempPath(), Ui.Unique("screen") + ".png");
+            new Bitmap(8, 8).Save(screenshot, System.Drawing.Imaging.ImageFormat.Png);
             Ui.Run(() =>
             {
                 FormDesktop desktop = Desktop();
@@ -203,6 +232,7 @@ namespace TELRERIX.Tests
                 DataGridViewRow row = grid.Rows.Cast<DataGridViewRow>().Single(r => (string)r.Cells["ProjectName"].Value == project);
                 Assert.Equal("Globex Industries", row.Cells["Company"].Value);
                 Assert.Equal("YES", row.Cells["LayoutRequired"].Value);
+                Assert.Equal(new byte[] { 0xFF, 0xD8 }, new WebClient().DownloadData((string)row.Cells["Screenshot"].Value).Take(2));
                 typeof(FormDesktop).GetMethod("grid_CellDoubleClick", BindingFlags.Instance | BindingFlags.NonPublic)
                     .Invoke(desktop, new object[] { grid, new DataGridViewCellEventArgs(0, row.Index) });
             },
@@ -211,6 +241,10 @@ namespace TELRERIX.Tests
             {
                 Layout(f, "ProjectName").Text = project;
                 ((CheckBox)Layout(f, "LayoutRequired")).Checked = true;
+                ((DesignRequestForm)f).ReadXML(layout);
+                TextBox field = Ui.Field<Panel>(f, "panel1").Controls.OfType<TextBox>().Single(t => t.AllowDrop);
+                Drop(f, field, NotAnImage());
+                Drop(f, field, screenshot);
                 Ui.ClickText(f, "Submit");
             }),
             ("FormDesignBrowse", f =>
@@ -219,6 +253,7 @@ namespace TELRERIX.Tests
                 f.Close();
             }));
             Assert.Contains("ProjectName=" + project, browsed);
+            Assert.Contains("The dropped file is not an image.", Ui.Messages);
         }
 
         [Fact]
