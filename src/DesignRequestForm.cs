@@ -285,7 +285,7 @@ namespace TELRERIX
             pictureBox.Location = new System.Drawing.Point(textBox.Location.X, textBox.Location.Y);
             panel1.Controls.Remove(textBox);
             panel1.Controls.Add(pictureBox);
-            controls.Add("Screenshot", pictureBox);
+            controls["Screenshot"] = pictureBox;
 
 
             submitbutton.Location = new System.Drawing.Point(submitbutton.Location.X, pictureBox.Location.Y + pictureBox.Size.Height + 20);
@@ -308,6 +308,7 @@ namespace TELRERIX
                     pictureBox.Location = new System.Drawing.Point(textBox.Location.X, textBox.Location.Y);
                     panel1.Controls.Remove(textBox);
                     panel1.Controls.Add(pictureBox);
+                    controls["Screenshot"] = pictureBox;
 
                     submitbutton.Location = new System.Drawing.Point(submitbutton.Location.X, pictureBox.Location.Y + pictureBox.Size.Height + 20);
                 }
@@ -331,6 +332,7 @@ namespace TELRERIX
                     pictureBox.Location = new System.Drawing.Point(textBox.Location.X, textBox.Location.Y);
                     panel1.Controls.Remove(textBox);
                     panel1.Controls.Add(pictureBox);
+                    controls["Screenshot"] = pictureBox;
 
                     submitbutton.Location = new System.Drawing.Point(submitbutton.Location.X, pictureBox.Location.Y + pictureBox.Size.Height + 20);
                 }
