@@ -440,7 +440,7 @@ namespace TELRERIX
                 if (pair.Value.GetType() == typeof(ComboBox))
                     SqlCmd1 = SqlCmd1 + "'" + (((ComboBox)pair.Value).Text ?? "").Replace("'", "''") + "'";
 
-                // A dropped screenshot is sent as an image file; its address is the value
+                // A dropped or pasted screenshot is sent as an image file; its address is the value
                 if (pair.Value.GetType() == typeof(PictureBox))
                     SqlCmd1 = SqlCmd1 + "'" + FormServiceRequest.uploadimage((PictureBox)pair.Value).Replace("'", "''") + "'";
 
