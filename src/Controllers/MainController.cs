@@ -12,7 +12,6 @@ namespace TELRERIX.Controllers
             // The desktop is shown before the splash closes, so a window is always open.
             splashForm.Close();
 
-            Form1Controller controller = new Form1Controller();
             Application.Run(desktop);
         }
     }
