@@ -47,13 +47,13 @@ namespace TELRERIX.Controllers
 
             // Building this loads the status code table from the server on first use. After that
             // the table is shared by every instance.
-            RequestStatusCodes init = new RequestStatusCodes();
+            RequestStatusCodes statusCodes = new RequestStatusCodes();
 
             string status = request[0]["Status"];
             // Statuses are compared as text against the numeric code. GetKeyFromValue returns 0
             // for an unknown label, so if the server lacks "Cancelled" this only matches a status
             // of "0".
-            if (status == init.GetKeyFromValue("Cancelled").ToString())
+            if (status == statusCodes.GetKeyFromValue("Cancelled").ToString())
             {
                 string m = "Cannot check out a design that has been cancelled.";
                 MessageBox.Show(m);
@@ -61,7 +61,7 @@ namespace TELRERIX.Controllers
                 return result;
             }
 
-            if (status == init.GetKeyFromValue("Checked out").ToString())
+            if (status == statusCodes.GetKeyFromValue("Checked out").ToString())
             {
                 string m = "Cannot Check out a design that has already been checked out.";
                 MessageBox.Show(m);
@@ -70,7 +70,7 @@ namespace TELRERIX.Controllers
             }
 
             // Request is new or released, can be checked out
-            request[0]["Status"] = init.GetKeyFromValue("Checked out").ToString();
+            request[0]["Status"] = statusCodes.GetKeyFromValue("Checked out").ToString();
             request[0]["Librarian"] = librarian;
 
             result = RestUpdateDesignCheckout(key, JsonConvert.SerializeObject(request[0]));
@@ -89,10 +89,10 @@ namespace TELRERIX.Controllers
                 return result;
             }
 
-            RequestStatusCodes init = new RequestStatusCodes();
+            RequestStatusCodes statusCodes = new RequestStatusCodes();
 
             string status = request[0]["Status"];
-            if (status == init.GetKeyFromValue("Cancelled").ToString())
+            if (status == statusCodes.GetKeyFromValue("Cancelled").ToString())
             {
                 string m = "Cannot check out a design that has been cancelled.";
                 MessageBox.Show(m);
@@ -102,7 +102,7 @@ namespace TELRERIX.Controllers
 
             // Check-in requires the exact "Checked out" code. Every other status is rejected, not
             // just the cancelled one handled above.
-            if (status != init.GetKeyFromValue("Checked out").ToString())
+            if (status != statusCodes.GetKeyFromValue("Checked out").ToString())
             {
                 string m = "Cannot check in a design that has not been checked out.";
                 MessageBox.Show(m);
@@ -110,7 +110,7 @@ namespace TELRERIX.Controllers
                 return result;
             }
 
-            request[0]["Status"] = init.GetKeyFromValue("QC - Ready").ToString();
+            request[0]["Status"] = statusCodes.GetKeyFromValue("QC - Ready").ToString();
             request[0]["Librarian"] = librarian;
 
             result = RestUpdateDesignCheckout(key, JsonConvert.SerializeObject(request[0]));
@@ -217,27 +217,27 @@ namespace TELRERIX.Controllers
             }
 
             // Make the necessary changes all at once
-            List<Dictionary<string, string>> request2 = new List<Dictionary<string, string>>();
-            request2.Add(new Dictionary<string, string>());
+            List<Dictionary<string, string>> changes = new List<Dictionary<string, string>>();
+            changes.Add(new Dictionary<string, string>());
             if (makeFootprint == true && makeLogic == true)
             {
-                request2[0]["Component"] = "All";
-                request2[0][schStatusField] = statusCodes.GetKeyFromValue("Checked out").ToString();
-                request2[0]["Librarian"] = librarian;
-                request2[0][fpStatusField] = statusCodes.GetKeyFromValue("Checked out").ToString();
-                request2[0]["FootprintLibrarian"] = librarian;
+                changes[0]["Component"] = "All";
+                changes[0][schStatusField] = statusCodes.GetKeyFromValue("Checked out").ToString();
+                changes[0]["Librarian"] = librarian;
+                changes[0][fpStatusField] = statusCodes.GetKeyFromValue("Checked out").ToString();
+                changes[0]["FootprintLibrarian"] = librarian;
             }
             else if (makeFootprint == true)
             {
-                request2[0]["Component"] = "Footprint";
-                request2[0][fpStatusField] = statusCodes.GetKeyFromValue("Checked out").ToString();
-                request2[0]["FootprintLibrarian"] = librarian;
+                changes[0]["Component"] = "Footprint";
+                changes[0][fpStatusField] = statusCodes.GetKeyFromValue("Checked out").ToString();
+                changes[0]["FootprintLibrarian"] = librarian;
             }
             else if (makeLogic == true)
             {
-                request2[0]["Component"] = "Logic";
-                request2[0]["Status"] = statusCodes.GetKeyFromValue("Checked out").ToString();
-                request2[0]["Librarian"] = librarian;
+                changes[0]["Component"] = "Logic";
+                changes[0]["Status"] = statusCodes.GetKeyFromValue("Checked out").ToString();
+                changes[0]["Librarian"] = librarian;
             }
             else
             {
@@ -245,15 +245,15 @@ namespace TELRERIX.Controllers
                 return result;
             }
 
-            result = RestUpdatePartCheckout(key, JsonConvert.SerializeObject(request2[0]));
+            result = RestUpdatePartCheckout(key, JsonConvert.SerializeObject(changes[0]));
             return result;
         }
 
         public bool CheckInPartRequest(int key, int component, string user)
         {
             // An empty reply is success; any text is an error.
-            string z = TELRERIX.Data.HttpIO.CheckInPart(key, component, user);
-            return z.Length == 0;
+            string reply = TELRERIX.Data.HttpIO.CheckInPart(key, component, user);
+            return reply.Length == 0;
         }
 
         // ----------------------
@@ -271,10 +271,10 @@ namespace TELRERIX.Controllers
                 return result;
             }
 
-            RequestStatusCodes init = new RequestStatusCodes();
+            RequestStatusCodes statusCodes = new RequestStatusCodes();
 
             string status = request[0]["Status"];
-            if (status == init.GetKeyFromValue("Cancelled").ToString())
+            if (status == statusCodes.GetKeyFromValue("Cancelled").ToString())
             {
                 string m = "Cannot check out a design that has been cancelled.";
                 MessageBox.Show(m);
@@ -282,7 +282,7 @@ namespace TELRERIX.Controllers
                 return result;
             }
 
-            if (status == init.GetKeyFromValue("Checked out").ToString())
+            if (status == statusCodes.GetKeyFromValue("Checked out").ToString())
             {
                 string m = "Cannot Check out a design that has already been checked out.";
                 MessageBox.Show(m);
@@ -291,7 +291,7 @@ namespace TELRERIX.Controllers
             }
 
             // Request is new or released, so it can be checked out
-            request[0]["Status"] = init.GetKeyFromValue("Checked out").ToString();
+            request[0]["Status"] = statusCodes.GetKeyFromValue("Checked out").ToString();
             request[0]["Librarian"] = librarian;
 
             result = RestUpdateServiceCheckout(key, JsonConvert.SerializeObject(request[0]));
@@ -310,10 +310,10 @@ namespace TELRERIX.Controllers
                 return result;
             }
 
-            RequestStatusCodes init = new RequestStatusCodes();
+            RequestStatusCodes statusCodes = new RequestStatusCodes();
 
             string status = request[0]["Status"];
-            if (status == init.GetKeyFromValue("Cancelled").ToString())
+            if (status == statusCodes.GetKeyFromValue("Cancelled").ToString())
             {
                 string m = "Cannot check out a service request that has been cancelled.";
                 MessageBox.Show(m);
@@ -321,7 +321,7 @@ namespace TELRERIX.Controllers
                 return result;
             }
 
-            if (status != init.GetKeyFromValue("Checked out").ToString())
+            if (status != statusCodes.GetKeyFromValue("Checked out").ToString())
             {
                 string m = "Cannot check in a service request that has not been checked out.";
                 MessageBox.Show(m);
@@ -329,7 +329,7 @@ namespace TELRERIX.Controllers
                 return result;
             }
 
-            request[0]["Status"] = init.GetKeyFromValue("QC - Ready").ToString();
+            request[0]["Status"] = statusCodes.GetKeyFromValue("QC - Ready").ToString();
             request[0]["Librarian"] = librarian;
 
             result = RestUpdateServiceCheckout(key, JsonConvert.SerializeObject(request[0]));
@@ -358,9 +358,9 @@ namespace TELRERIX.Controllers
         // Update a request with the new status code
         public bool RestUpdateDesignRequestStatus(int key, int status)
         {
-            string z = TELRERIX.Data.HttpIO.UpdateDesignRequestStatus(key, status);
+            string reply = TELRERIX.Data.HttpIO.UpdateDesignRequestStatus(key, status);
             // An empty reply is success; any text is an error.
-            if (z.Length > 0)
+            if (reply.Length > 0)
             {
                 return false;
             }
@@ -369,13 +369,13 @@ namespace TELRERIX.Controllers
 
         public bool RestUpdateDesignCheckout(int key, string payload)
         {
-            string z = TELRERIX.Data.HttpIO.UpdateDesignCheckout(key, payload);
+            string reply = TELRERIX.Data.HttpIO.UpdateDesignCheckout(key, payload);
             // Any non-empty reply is an error: it is shown and the method returns false.
-            if (z.Length > 0)
+            if (reply.Length > 0)
             {
                 try
                 {
-                    var obj = JsonConvert.DeserializeObject(z);
+                    var obj = JsonConvert.DeserializeObject(reply);
                     System.Windows.Forms.MessageBox.Show("Unexpected error while checking out request.\r\nCheck system log for more details.");
                     Console.WriteLine(obj.ToString());
                 }
@@ -391,12 +391,12 @@ namespace TELRERIX.Controllers
 
         public bool RestUpdatePartCheckout(int key, string payload)
         {
-            string z = TELRERIX.Data.HttpIO.UpdatePartCheckout(key, payload);
-            if (z.Length > 0)
+            string reply = TELRERIX.Data.HttpIO.UpdatePartCheckout(key, payload);
+            if (reply.Length > 0)
             {
                 try
                 {
-                    var obj = JsonConvert.DeserializeObject(z);
+                    var obj = JsonConvert.DeserializeObject(reply);
                     System.Windows.Forms.MessageBox.Show("Unexpected error while checking out request.\r\nCheck system log for more details.");
                     Console.WriteLine(obj.ToString());
                 }
@@ -412,12 +412,12 @@ namespace TELRERIX.Controllers
 
         public bool RestUpdateServiceCheckout(int key, string payload)
         {
-            string z = TELRERIX.Data.HttpIO.UpdateServiceCheckout(key, payload);
-            if (z.Length > 0)
+            string reply = TELRERIX.Data.HttpIO.UpdateServiceCheckout(key, payload);
+            if (reply.Length > 0)
             {
                 try
                 {
-                    var obj = JsonConvert.DeserializeObject(z);
+                    var obj = JsonConvert.DeserializeObject(reply);
                     System.Windows.Forms.MessageBox.Show("Unexpected error while checking in/out request.\r\nCheck system log for more details.");
                     Console.WriteLine(obj.ToString());
                 }
@@ -433,22 +433,22 @@ namespace TELRERIX.Controllers
 
         public bool RestUpdatePartRequestStatus(int key, int status)
         {
-            string z = TELRERIX.Data.HttpIO.UpdatePartRequestSchematicStatus(key, status);
-            if (z.Length > 0) { return false; }
+            string reply = TELRERIX.Data.HttpIO.UpdatePartRequestSchematicStatus(key, status);
+            if (reply.Length > 0) { return false; }
             return true;
         }
 
         public bool RestUpdatePartRequestFootprintStatus(int key, int status)
         {
-            string z = TELRERIX.Data.HttpIO.UpdatePartRequestFootprintStatus(key, status);
-            if (z.Length > 0) { return false; }
+            string reply = TELRERIX.Data.HttpIO.UpdatePartRequestFootprintStatus(key, status);
+            if (reply.Length > 0) { return false; }
             return true;
         }
 
         public bool RestUpdateServiceRequestStatus(int key, int status)
         {
-            string z = TELRERIX.Data.HttpIO.UpdateServiceRequestStatus(key, status);
-            if (z.Length > 0) { return false; }
+            string reply = TELRERIX.Data.HttpIO.UpdateServiceRequestStatus(key, status);
+            if (reply.Length > 0) { return false; }
             return true;
         }
 

@@ -21,12 +21,12 @@ namespace TELRERIX.Controllers
             {
                 TELRERIX.Data.HttpIO.AddImageFile(imagefile);
             }
-            List<Dictionary<string, string>> dict = TELRERIX.Data.HttpIO.AddDesignRequest(JsonConvert.SerializeObject(payload));
-            if (dict.Count > 0)
+            List<Dictionary<string, string>> rows = TELRERIX.Data.HttpIO.AddDesignRequest(JsonConvert.SerializeObject(payload));
+            if (rows.Count > 0)
             {
                 // Only the "result" field of the first row is returned. An empty reply gives
                 // string.Empty.
-                result = dict[0]["result"];
+                result = rows[0]["result"];
             }
             return result;
         }

@@ -9,10 +9,10 @@ namespace TELRERIX.Controllers
     {
         public List<UserAccount> GetUserList()
         {
-            List<UserAccount> ueserss = new List<UserAccount>();
+            List<UserAccount> users = new List<UserAccount>();
             // The name "0" is passed to fetch the whole user list.
-            List<Dictionary<string, string>> uqueryresults = TELRERIX.Data.HttpIO.GetUserByName("0");
-            foreach (Dictionary<string, string> row in uqueryresults)
+            List<Dictionary<string, string>> rows = TELRERIX.Data.HttpIO.GetUserByName("0");
+            foreach (Dictionary<string, string> row in rows)
             {
                 UserAccount user = new UserAccount();
                 user.UserID = int.Parse(row["Id"]);
@@ -24,9 +24,9 @@ namespace TELRERIX.Controllers
                 // Any value other than "0" counts as locked, including empty strings.
                 user.IsAccountLocked = (row["Locked"] == "0") ? false : true;
                 user.PrimaryRole = row["PrimaryRole"];
-                ueserss.Add(user);
+                users.Add(user);
             }
-            return ueserss;
+            return users;
         }
 
         public bool UpdateUserDetails(UserAccount user)

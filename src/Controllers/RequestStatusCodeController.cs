@@ -53,9 +53,9 @@ namespace TELRERIX.Controllers {
 
         public List<RequestStatusCode> LoadRequestCodes()
         {
-            List<RequestStatusCode> mCodes = new List<RequestStatusCode>();
-            List<Dictionary<string, string>> dict = TELRERIX.Data.HttpIO.GetRequestStatusCodeList();
-            foreach (Dictionary<string, string> row in dict)
+            List<RequestStatusCode> codes = new List<RequestStatusCode>();
+            List<Dictionary<string, string>> rows = TELRERIX.Data.HttpIO.GetRequestStatusCodeList();
+            foreach (Dictionary<string, string> row in rows)
             {
                 RequestStatusCode code = new RequestStatusCode();
                 code.Code = int.Parse(row["StatusId"]);
@@ -63,9 +63,9 @@ namespace TELRERIX.Controllers {
                 // case-insensitively against the input.
                 code.CodeText = row["Status"].ToUpper();
                 code.SortOrder = int.Parse(row["displayOrder"]);
-                mCodes.Add(code);
+                codes.Add(code);
             }
-            return mCodes;
+            return codes;
         }
 
         public string GetTextFromKey(int key)
@@ -111,8 +111,8 @@ namespace TELRERIX.Controllers {
             // process, because it is never reloaded.
             if (mCodes == null)
             {
-                RequestStatusCodeController ctlr = new RequestStatusCodeController();
-                mCodes = ctlr.LoadRequestCodes();
+                RequestStatusCodeController controller = new RequestStatusCodeController();
+                mCodes = controller.LoadRequestCodes();
                 mapStaticLabels();
             }
         }

@@ -20,9 +20,9 @@ namespace TELRERIX.Controllers
             var payload = new System.Collections.Generic.Dictionary<string, string>();
             payload.Add("Name", profileName);
             payload.Add("Password", password);
-            String z = TELRERIX.Data.HttpIO.UpdateUserPassword(primaryID, JsonConvert.SerializeObject(payload));
+            String reply = TELRERIX.Data.HttpIO.UpdateUserPassword(primaryID, JsonConvert.SerializeObject(payload));
             // An empty reply is success; any text is an error.
-            if (z.Length > 0)
+            if (reply.Length > 0)
             {
                 Console.WriteLine("Something did not go well");
                 return success;
