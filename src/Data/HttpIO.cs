@@ -36,18 +36,15 @@ namespace TELRERIX.Data
 
         public static List<Dictionary<string, string>> AddNewUser(string userProfile)
         {
-            var results = httpPost(RestEndPointNames.GetEndPointUri(RestEndPointServices.V1_AddUser), userProfile);
-            return results;
+            return httpPost(RestEndPointNames.GetEndPointUri(RestEndPointServices.V1_AddUser), userProfile);
         }
 
 
         public static string CheckInPart(int key, int component, string user)
         {
-            string results;
             string endPoint = RestEndPointNames.GetEndPointUri(RestEndPointServices.V1_CheckInPart);
             endPoint += "/key/" + key.ToString() + "/component/" + component.ToString() + "/user/" + Uri.EscapeDataString(user ?? string.Empty);
-            results = httpPut(endPoint, "");
-            return results;
+            return httpPut(endPoint, "");
         }
 
         public static List<Dictionary<string, string>> GetDesignRequestStatus(int key)
@@ -76,11 +73,9 @@ namespace TELRERIX.Data
 
         public static string UpdateDesignCheckout(int key, string payload)
         {
-            string results = string.Empty;
             string endPoint = RestEndPointNames.GetEndPointUri(RestEndPointServices.V1_UpdateDesignRequestCheckout);
             endPoint += "/" + key.ToString();
-            results = httpPut(endPoint, payload);
-            return results;
+            return httpPut(endPoint, payload);
         }
 
         public static string UpdatePartCheckout(int key, string payload)
@@ -516,9 +511,9 @@ namespace TELRERIX.Data
                         if (results.Length == 0)
                             results = "Success";
 
-                        var clsServerResult = new Dictionary<string, string> { { "result", results } };
+                        var serverResult = new Dictionary<string, string> { { "result", results } };
 
-                        result.Add(clsServerResult);
+                        result.Add(serverResult);
                     }
                     return result;
                 }
