@@ -46,11 +46,11 @@ namespace TELRERIX
         public void ReadXML( string filename )
         {
             //need counters for x and y to give the next label its place
-            int y = 10;             // 10
-            int x = 10;             // 10
-            int ystep = 30;         // 30
-            int xstep = 10;         // 10
-            int smallystep = 15;    // 15
+            int y = 10;
+            int x = 10;
+            int ystep = 30;
+            int xstep = 10;
+            int smallystep = 15;
 
             //Connect to the server
             XmlDocument doc = new XmlDocument();
@@ -177,15 +177,15 @@ namespace TELRERIX
                             this.panel1.Controls.Add(lbl);
                         }
 
-                        var tb = new ComboBox();
-                        tb.Location = new System.Drawing.Point( x, y );
+                        var cb = new ComboBox();
+                        cb.Location = new System.Drawing.Point( x, y );
                         y += ystep;
                         //iterate through all the options
                         foreach (XmlNode child_item in child_ctl.ChildNodes)
                         {
-                            tb.Items.Add(child_item.InnerText);
+                            cb.Items.Add(child_item.InnerText);
                         }
-                        tb.Width = control_width;
+                        cb.Width = control_width;
 
                         //check if it has a default value specified
                         var defIndex = 0;
@@ -195,22 +195,22 @@ namespace TELRERIX
                         if (child_ctl.Attributes["default"] != null)
                         {
                             // -1 if not found
-                            defIndex = tb.FindStringExact(child_ctl.Attributes["default"].Value);
+                            defIndex = cb.FindStringExact(child_ctl.Attributes["default"].Value);
                             if (defIndex >= 0)
                             {
-                                tb.SelectedIndex = defIndex;
+                                cb.SelectedIndex = defIndex;
                             }
                         }
                         else
                         {
                             // Without a default attribute the first item is selected. A ComboBox
                             // with no child items makes this throw.
-                            tb.SelectedIndex = 0;
+                            cb.SelectedIndex = 0;
                         }
-                        this.panel1.Controls.Add(tb);
+                        this.panel1.Controls.Add(cb);
                         if (child_ctl.Attributes["sql"] != null)
                         {
-                            controls.Add(child_ctl.Attributes["sql"].Value, tb);
+                            controls.Add(child_ctl.Attributes["sql"].Value, cb);
                         }
                     }//end ComboBox
                     else if( child_ctl.Name == "CheckBox" )
@@ -286,12 +286,12 @@ namespace TELRERIX
             //button takes y automatically
             {
                 // Submit is placed at the final y, below the last section.
-                var parent = new Button();
-                parent.Location = new System.Drawing.Point( x, y );
-                parent.Text = "Submit";
-                parent.Click += new System.EventHandler(this.b_Click);
-                parent.Margin = new System.Windows.Forms.Padding(parent.Margin.Left, parent.Margin.Top, parent.Margin.Right, parent.Margin.Bottom + 5);
-                this.panel1.Controls.Add(parent);
+                var submit = new Button();
+                submit.Location = new System.Drawing.Point( x, y );
+                submit.Text = "Submit";
+                submit.Click += new System.EventHandler(this.OnSubmitButtonClick);
+                submit.Margin = new System.Windows.Forms.Padding(submit.Margin.Left, submit.Margin.Top, submit.Margin.Right, submit.Margin.Bottom + 5);
+                this.panel1.Controls.Add(submit);
                 this.Refresh();
             }
         }//end readXml
@@ -335,10 +335,10 @@ namespace TELRERIX
                     Logger.Log.Info("No Proxy Found");
                 }
             }
-            catch (Exception computerror)
+            catch (Exception ex)
             {
                 Logger.Log.Error("Could not test internet. ");
-                Logger.Log.Error(computerror.Message);
+                Logger.Log.Error(ex.Message);
             }
 
             // Get a file to upload
@@ -360,7 +360,7 @@ namespace TELRERIX
         }//end Add datasheet
 
         //process submit button event
-        void b_Click(object sender, EventArgs e)
+        void OnSubmitButtonClick(object sender, EventArgs e)
         {
             //get form info
             SubmittedData = new Dictionary<string, string>();
