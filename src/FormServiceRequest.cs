@@ -39,9 +39,9 @@ namespace TELRERIX
 
         public void ReadXML(string filename)
         {
-            // x is the running vertical position. Every control is placed at (border, x) and then
-            // pushes x down.
-            int x = 10;
+            // y is the running vertical position. Every control is placed at (border, y) and then
+            // pushes y down.
+            int y = 10;
             int border = 10;
             int y_spacing = 30;
             int checkbox_left_margin = 10;
@@ -78,15 +78,15 @@ namespace TELRERIX
                 this.Text = title[0].Attributes["name"].Value;
             }
 
-            int h = 150;//textbox width
+            int control_width = 150;
             foreach (XmlNode section in sections)
             {
                 
                 if (section.Attributes.Count>0&&section.Attributes["name"] != null)
                 {
                     Label lbl2 = new Label();
-                    lbl2.Location = new Point(border, x);
-                    x = x + y_spacing;
+                    lbl2.Location = new Point(border, y);
+                    y = y + y_spacing;
                     lbl2.Text = section.Attributes["name"].Value;
                     lbl2.AutoSize = true;
                     lbl2.Font = new Font(lbl2.Font.Name, lbl2.Font.Size+1, FontStyle.Bold);
@@ -100,33 +100,33 @@ namespace TELRERIX
                         if (node.Attributes["name"] != null)
                         {
                             Label lbl1 = new Label();
-                            lbl1.Location = new Point(border, x);
-                            x = x + lbl_offset;
+                            lbl1.Location = new Point(border, y);
+                            y = y + lbl_offset;
                             lbl1.Text = node.Attributes["name"].Value;
                             lbl1.AutoSize = true;
                             this.panel1.Controls.Add(lbl1);
                         }
                         if (node.Attributes["multiline"] != null && node.Attributes["multiline"].Value == "true")
                         {
-                            RichTextBox tb1 = new RichTextBox();
-                            tb1.Location = new Point(border, x);
-                            x = x + tb1.Height;
-                            tb1.Width = h;
-                            this.panel1.Controls.Add(tb1);
+                            RichTextBox rtb = new RichTextBox();
+                            rtb.Location = new Point(border, y);
+                            y = y + rtb.Height;
+                            rtb.Width = control_width;
+                            this.panel1.Controls.Add(rtb);
                             if (node.Attributes["sql"] != null)
                             {
                                 // The sql value becomes the key in SubmittedValues. Dictionary.Add
                                 // throws on a repeated key, so each sql value must be unique in
-                                // the template. The keys that b_Click sets itself replace an input
-                                // of the same name: ReqDate, ContactName, ContactEmail, Company,
-                                // ReqOrigin, ImageURL and ImageURL2.
-                                controls.Add((node.Attributes["sql"]).Value, tb1);
+                                // the template. The keys that OnSubmitButtonClick sets itself
+                                // replace an input of the same name: ReqDate, ContactName,
+                                // ContactEmail, Company, ReqOrigin, ImageURL and ImageURL2.
+                                controls.Add(node.Attributes["sql"].Value, rtb);
                             }
                         }
                         else
                         {
                             TextBox tb = new TextBox();
-                            tb.Location =new Point(border, x);
+                            tb.Location =new Point(border, y);
                             if (node.Attributes["type"] != null && node.Attributes["type"].Value == "image")
                             {
                                 if(node.Attributes["fieldname"] != null)
@@ -146,26 +146,26 @@ namespace TELRERIX
                                 tb.DragEnter += new DragEventHandler(tb_DragEnter);
                                 tb.Width = 175;
                                 this.panel1.Controls.Add(tb);
-                                x = x + y_spacing;
+                                y = y + y_spacing;
                                 PictureBox pb = new PictureBox();
-                                pb.Location = new Point(border, x);
+                                pb.Location = new Point(border, y);
                                 pb.Size = new Size(175, 175);
                                 pb.SizeMode = PictureBoxSizeMode.StretchImage;
                                 pb.Name = tb.Name + "_pb";
                                 this.panel1.Controls.Add(pb);
                                 // An image field takes one row for the text box, the 175-pixel
                                 // preview, and one more row of spacing.
-                                x = x + 175 + y_spacing;
+                                y = y + 175 + y_spacing;
                             }
                             else
                             {
-                                tb.Width = h;
+                                tb.Width = control_width;
                                 this.panel1.Controls.Add(tb);
-                                x = x + y_spacing;
+                                y = y + y_spacing;
                             }
                             if (node.Attributes["sql"] != null)
                             {
-                                controls.Add((node.Attributes["sql"]).Value, tb);
+                                controls.Add(node.Attributes["sql"].Value, tb);
                             }
                         }
 
@@ -176,20 +176,20 @@ namespace TELRERIX
                         if (node.Attributes["name"] != null)
                         {
                             Label lbl2 = new Label();
-                            lbl2.Location = new Point(border, x);
-                            x = x + lbl_offset;
+                            lbl2.Location = new Point(border, y);
+                            y = y + lbl_offset;
                             lbl2.Text = node.Attributes["name"].Value;
                             lbl2.AutoSize = true;
                             this.panel1.Controls.Add(lbl2);
                         }
                         ComboBox cb = new ComboBox();
-                        cb.Location = new Point(border, x);
-                        x = x + y_spacing;
+                        cb.Location = new Point(border, y);
+                        y = y + y_spacing;
                         foreach (XmlNode option in node.ChildNodes)
                         {
                             cb.Items.Add(option.InnerText);
                         }
-                        cb.Width = h;
+                        cb.Width = control_width;
                         // A ComboBox element needs at least one option child, or setting index 0
                         // throws.
                         cb.SelectedIndex = 0;
@@ -205,8 +205,8 @@ namespace TELRERIX
                         if (node.Attributes["name"] != null)
                         {
                             Label lbl1 = new Label();
-                            lbl1.Location = new Point(border, x);
-                            x = x + lbl_offset;
+                            lbl1.Location = new Point(border, y);
+                            y = y + lbl_offset;
                             lbl1.Text = node.Attributes["name"].Value;
                             lbl1.AutoSize = true;
                             this.panel1.Controls.Add(lbl1);
@@ -220,8 +220,8 @@ namespace TELRERIX
                         {
                             CheckBox cb = new CheckBox();
                             cb.Text = option.InnerText;
-                            cb.Location = new Point(border, x);
-                            x = x + y_spacing;
+                            cb.Location = new Point(border, y);
+                            y = y + y_spacing;
                             this.panel1.Controls.Add(cb);
                             if (option.Attributes["sql"] != null)
                             {
@@ -236,21 +236,21 @@ namespace TELRERIX
                         if (node.Attributes["name"] != null)
                         {
                             Label lbl2 = new Label();
-                            lbl2.Location = new Point(border, x);
-                            x = x + lbl_offset;
+                            lbl2.Location = new Point(border, y);
+                            y = y + lbl_offset;
                             lbl2.Text = node.Attributes["name"].Value;
                             lbl2.AutoSize = true;
                             this.panel1.Controls.Add(lbl2);
                         }
                         Button b = new Button();
-                        b.Location = new Point(border, x);
-                        x = x + y_spacing;
+                        b.Location = new Point(border, y);
+                        y = y + y_spacing;
                         // Only the UploadDatasheet type gets a caption and a handler. Other
                         // buttons are added blank and do nothing.
                         if (node.Attributes["type"] != null && node.Attributes["type"].Value == "UploadDatasheet")
                         {
                             b.Text = "Upload";
-                            b.Click += new EventHandler(b1_Click);
+                            b.Click += new EventHandler(OnAddDatasheetButtonClick);
                         }
                         this.panel1.Controls.Add(b);
                     }
@@ -258,9 +258,9 @@ namespace TELRERIX
             }
             {
                 Button b = new Button();
-                b.Location = new Point(border, x);
+                b.Location = new Point(border, y);
                 b.Text = "Submit";
-                b.Click += new EventHandler(b_Click);
+                b.Click += new EventHandler(OnSubmitButtonClick);
                 submitbutton = b;
                 b.Margin =new Padding(b.Margin.Left, b.Margin.Top, b.Margin.Right,b.Margin.Bottom+5);
                 this.panel1.Controls.Add(b);
@@ -284,21 +284,21 @@ namespace TELRERIX
             TextBox tb = (TextBox)sender;
             if (e.Data.GetDataPresent(DataFormats.FileDrop))
             {
-                string[] imgpath = (string[])e.Data.GetData(DataFormats.FileDrop);
+                string[] files = (string[])e.Data.GetData(DataFormats.FileDrop);
                 PictureBox pb1 = (PictureBox)panel1.Controls[tb.Name+"_pb"];
                 // Only the first dropped file is shown, and its path goes into the text box. A
                 // dropped bitmap updates the preview but leaves the text unchanged. The preview
                 // is a copy, so the file is not held open.
                 try
                 {
-                    using (Image dropped = System.Drawing.Image.FromFile(imgpath[0])) pb1.Image = new Bitmap(dropped);
+                    using (Image dropped = System.Drawing.Image.FromFile(files[0])) pb1.Image = new Bitmap(dropped);
                 }
                 catch (OutOfMemoryException)
                 {
                     MessageBox.Show("The dropped file is not an image.");
                     return;
                 }
-                tb.Text = imgpath[0];
+                tb.Text = files[0];
             }
             else if (e.Data.GetDataPresent(DataFormats.Bitmap))
             {
@@ -340,33 +340,33 @@ namespace TELRERIX
             base.OnKeyDown(e);
         }
 
-        private void b1_Click(object sender, EventArgs e)
+        private void OnAddDatasheetButtonClick(object sender, EventArgs e)
         {
             // The Upload button needs a TextBox whose sql attribute is "ptD". Without one, the
             // lookup or the cast throws.
             TextBox tb = (TextBox)this.controls["ptD"];
-            OpenFileDialog op = new OpenFileDialog();
-            if (op.ShowDialog() == DialogResult.OK)
+            OpenFileDialog fd = new OpenFileDialog();
+            if (fd.ShowDialog() == DialogResult.OK)
             {
-                using (WebClient request = new WebClient())
+                using (WebClient client = new WebClient())
                 {
-                    request.Credentials = new NetworkCredential("<FTP_USER>", "<FTP_PASSWORD>");
+                    client.Credentials = new NetworkCredential("<FTP_USER>", "<FTP_PASSWORD>");
                     try
                     {
                         // A GetFileSize reply means a file with this name already exists, so the
                         // upload goes under a fresh GUID name with the original extension
                         // ("spec.pdf" becomes "<guid>.pdf") and leaves the existing file
                         // untouched. Both branches append the link to the field with ';'.
-                        FtpWebRequest fileinfo = (FtpWebRequest)WebRequest.Create("ftp://vendor.example/Datasheets/" + op.SafeFileName);
-                        fileinfo.Credentials = request.Credentials;
-                        fileinfo.Method = WebRequestMethods.Ftp.GetFileSize;
+                        FtpWebRequest request = (FtpWebRequest)WebRequest.Create("ftp://vendor.example/Datasheets/" + fd.SafeFileName);
+                        request.Credentials = client.Credentials;
+                        request.Method = WebRequestMethods.Ftp.GetFileSize;
                         try
                         {
-                            FtpWebResponse response = (FtpWebResponse)fileinfo.GetResponse();
+                            FtpWebResponse response = (FtpWebResponse)request.GetResponse();
                             response.Close();
-                            String text = String.Format("{0}{1}", Guid.NewGuid(), Path.GetExtension(op.FileName));
-                            request.UploadFile("ftp://vendor.example/Datasheets/" + text,WebRequestMethods.Ftp.UploadFile, op.FileName);
-                            tb.Text = (tb.Text == "" ? "" : tb.Text + ";") + "vendor.example/TELRERIX/Datasheets/" + text;
+                            String newFileName = String.Format("{0}{1}", Guid.NewGuid(), Path.GetExtension(fd.FileName));
+                            client.UploadFile("ftp://vendor.example/Datasheets/" + newFileName,WebRequestMethods.Ftp.UploadFile, fd.FileName);
+                            tb.Text = (tb.Text == "" ? "" : tb.Text + ";") + "vendor.example/TELRERIX/Datasheets/" + newFileName;
                         }
                         catch (WebException ex)
                         {
@@ -378,14 +378,14 @@ namespace TELRERIX
                             if (response.StatusCode ==
                                 FtpStatusCode.ActionNotTakenFileUnavailable)
                             {
-                                request.UploadFile("ftp://vendor.example/Datasheets/" + op.SafeFileName,WebRequestMethods.Ftp.UploadFile, op.FileName);
+                                client.UploadFile("ftp://vendor.example/Datasheets/" + fd.SafeFileName,WebRequestMethods.Ftp.UploadFile, fd.FileName);
                                 if (tb.Text == "")
                                 {
-                                    tb.Text = "vendor.example/TELRERIX/Datasheets/" + op.SafeFileName;
+                                    tb.Text = "vendor.example/TELRERIX/Datasheets/" + fd.SafeFileName;
                                 }
                                 else
                                 {
-                                    tb.Text = tb.Text + ";" + "vendor.example/TELRERIX/Datasheets/" + op.SafeFileName;
+                                    tb.Text = tb.Text + ";" + "vendor.example/TELRERIX/Datasheets/" + fd.SafeFileName;
                                 }
                             }
                             else
@@ -424,26 +424,26 @@ namespace TELRERIX
             return "https://www.vendor.example/library/Images/" + filename;
         }
 
-        private void b_Click(object sender, EventArgs e)
+        private void OnSubmitButtonClick(object sender, EventArgs e)
         {
-            DateTime my = DateTime.Now;
+            DateTime now = DateTime.Now;
             // 24-hour time with no leading zero on the hour, for example "9:05:07".
-            String da = my.ToString("yyyy-MM-dd H:mm:ss");
-            TextBox t1 = new TextBox();
-            t1.Text = da;
-            controls["ReqDate"] = t1;
-            t1 = new TextBox();
-            t1.Text = FormDesktop.UsersName;
-            controls["ContactName"] = t1;
-            t1 = new TextBox();
-            t1.Text = FormDesktop.UsersEmail;
-            controls["ContactEmail"] = t1;
-            t1 = new TextBox();
-            t1.Text = FormDesktop.CurrentCompany;
-            controls["Company"] = t1;
-            t1 = new TextBox();
-            t1.Text = "CADL-" + FormDesktop.CurrentCompany;
-            controls["ReqOrigin"] = t1;
+            String date = now.ToString("yyyy-MM-dd H:mm:ss");
+            TextBox tb = new TextBox();
+            tb.Text = date;
+            controls["ReqDate"] = tb;
+            tb = new TextBox();
+            tb.Text = FormDesktop.UsersName;
+            controls["ContactName"] = tb;
+            tb = new TextBox();
+            tb.Text = FormDesktop.UsersEmail;
+            controls["ContactEmail"] = tb;
+            tb = new TextBox();
+            tb.Text = FormDesktop.CurrentCompany;
+            controls["Company"] = tb;
+            tb = new TextBox();
+            tb.Text = "CADL-" + FormDesktop.CurrentCompany;
+            controls["ReqOrigin"] = tb;
             // The preview is cleared once its image has been sent.
             if (panel1.Controls.ContainsKey("ImageURL_pb"))
             {
@@ -523,7 +523,7 @@ namespace TELRERIX
             Close();
         }
 
-        private void PartRequestForm_Load(object sender, EventArgs e)
+        private void ServiceRequestForm_Load(object sender, EventArgs e)
         {
             if (IsClosing == true)
             {
@@ -565,7 +565,7 @@ namespace TELRERIX
             this.Icon = (Icon)resources.GetObject("$this.Icon");
             this.Name = "ServiceRequestForm";
             this.Text = "Service Request Form";
-            this.Load += new EventHandler(this.PartRequestForm_Load);
+            this.Load += new EventHandler(this.ServiceRequestForm_Load);
             this.ResumeLayout(false);
         }
     }
