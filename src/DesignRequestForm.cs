@@ -28,13 +28,13 @@ namespace TELRERIX
 
         public void ReadXML(string filename)
         {
-            var sy = 10;
+            var y = 10;
             boty = 10;
-            var sx = 10;
+            var x = 10;
 
-            var dify = 30;
-            var difx = 10;
-            var difyL = 15;
+            var ystep = 30;
+            var xstep = 10;
+            var smallystep = 15;
 
             var doc = new XmlDocument();
             doc.XmlResolver = null;
@@ -47,51 +47,51 @@ namespace TELRERIX
                 doc.Load("https://www.parts-library.example/cadlibrarian/Default_Design.xml");
             }
 
-            var tables = doc.GetElementsByTagName("Section");
-            var frmname = doc.GetElementsByTagName("Part_Request_Form");
+            var sections = doc.GetElementsByTagName("Section");
+            var title = doc.GetElementsByTagName("Part_Request_Form");
 
-            if (frmname[0].Attributes["name"] != null)
+            if (title[0].Attributes["name"] != null)
             {
-                var l = new Label();
-                l.Location = new System.Drawing.Point(sx, sy);
-                sy += dify;
-                l.Text = frmname[0].Attributes["name"].Value;
-                l.AutoSize = true;
-                l.Font = new System.Drawing.Font(l.Font.Name, l.Font.Size + 4, System.Drawing.FontStyle.Bold);
-                panel1.Controls.Add(l);
+                var lbl = new Label();
+                lbl.Location = new System.Drawing.Point(x, y);
+                y += ystep;
+                lbl.Text = title[0].Attributes["name"].Value;
+                lbl.AutoSize = true;
+                lbl.Font = new System.Drawing.Font(lbl.Font.Name, lbl.Font.Size + 4, System.Drawing.FontStyle.Bold);
+                panel1.Controls.Add(lbl);
             }
 
 
-            foreach (XmlNode table in tables)
+            foreach (XmlNode section in sections)
             {
-                if (table.Attributes.Count > 0 && table.Attributes["name"] != null)
+                if (section.Attributes.Count > 0 && section.Attributes["name"] != null)
                 {
-                    var l = new Label();
-                    l.Location = new System.Drawing.Point(sx, sy);
-                    sy += dify;
-                    l.Text = table.Attributes["name"].Value;
-                    l.AutoSize = true;
-                    l.Font = new System.Drawing.Font(l.Font.Name, l.Font.Size + 2, System.Drawing.FontStyle.Bold);
-                    panel1.Controls.Add(l);
+                    var lbl = new Label();
+                    lbl.Location = new System.Drawing.Point(x, y);
+                    y += ystep;
+                    lbl.Text = section.Attributes["name"].Value;
+                    lbl.AutoSize = true;
+                    lbl.Font = new System.Drawing.Font(lbl.Font.Name, lbl.Font.Size + 2, System.Drawing.FontStyle.Bold);
+                    panel1.Controls.Add(lbl);
                 }
 
-                foreach (XmlNode node in table.ChildNodes)
+                foreach (XmlNode node in section.ChildNodes)
                 {
                     if (node.Name == "TextBox")
                     {
                         if (node.Attributes["name"] != null)
                         {
                             var nameLabel = new Label();
-                            nameLabel.Location = new System.Drawing.Point(sx, sy);
-                            sy += difyL;
+                            nameLabel.Location = new System.Drawing.Point(x, y);
+                            y += smallystep;
                             nameLabel.Text = node.Attributes["name"].Value;
                             nameLabel.AutoSize = true;
                             panel1.Controls.Add(nameLabel);
                         }
 
                         var textBox = new TextBox();
-                        textBox.Location = new System.Drawing.Point(sx, sy);
-                        sy += dify;
+                        textBox.Location = new System.Drawing.Point(x, y);
+                        y += ystep;
                         if (node.Attributes["type"] != null)
                         {
                             if (node.Attributes["type"].Value == "image")
@@ -124,16 +124,16 @@ namespace TELRERIX
                         if (node.Attributes["name"] != null)
                         {
                             var nameLabel = new Label();
-                            nameLabel.Location = new System.Drawing.Point(sx, sy);
-                            sy += difyL;
+                            nameLabel.Location = new System.Drawing.Point(x, y);
+                            y += smallystep;
                             nameLabel.Text = node.Attributes["name"].Value;
                             nameLabel.AutoSize = true;
                             panel1.Controls.Add(nameLabel);
                         }
 
                         var cb = new ComboBox();
-                        cb.Location = new System.Drawing.Point(sx, sy);
-                        sy += dify;
+                        cb.Location = new System.Drawing.Point(x, y);
+                        y += ystep;
 
                         var selIndex = 0;
                         string defVal = "";
@@ -166,23 +166,23 @@ namespace TELRERIX
                         if (node.Attributes["name"] != null)
                         {
                             var nameLabel = new Label();
-                            nameLabel.Location = new System.Drawing.Point(sx, sy);
-                            sy += difyL;
+                            nameLabel.Location = new System.Drawing.Point(x, y);
+                            y += smallystep;
                             nameLabel.Text = node.Attributes["name"].Value;
                             nameLabel.AutoSize = true;
                             panel1.Controls.Add(nameLabel);
                         }
 
-                        int L = sx;
-                        sx += difx;
+                        int old_x = x;
+                        x += xstep;
 
                         foreach (XmlNode child in node.ChildNodes)
                         {
 
                             var cb = new CheckBox();
                             cb.Text = child.InnerText;
-                            cb.Location = new System.Drawing.Point(sx, sy);
-                            sy += dify;
+                            cb.Location = new System.Drawing.Point(x, y);
+                            y += ystep;
 
                             panel1.Controls.Add(cb);
                             if (child.Attributes["sql"] != null)
@@ -190,7 +190,7 @@ namespace TELRERIX
 
                         }
 
-                        sx = L;
+                        x = old_x;
 
 
                     }
@@ -200,22 +200,22 @@ namespace TELRERIX
                         if (node.Attributes["name"] != null)
                         {
                             var nameLabel = new Label();
-                            nameLabel.Location = new System.Drawing.Point(sx, sy);
-                            sy += difyL;
+                            nameLabel.Location = new System.Drawing.Point(x, y);
+                            y += smallystep;
                             nameLabel.Text = node.Attributes["name"].Value;
                             nameLabel.AutoSize = true;
                             panel1.Controls.Add(nameLabel);
                         }
 
                         var button = new Button();
-                        button.Location = new System.Drawing.Point(sx, sy);
-                        sy += dify;
+                        button.Location = new System.Drawing.Point(x, y);
+                        y += ystep;
                         if (node.Attributes["type"] != null)
                         {
                             if (node.Attributes["type"].Value == "UploadDatasheet")
                             {
                                 button.Text = "Upload";
-                                button.Click += new EventHandler(b1_Click);
+                                button.Click += new EventHandler(OnAddDatasheetButtonClick);
                             }
 
                         }
@@ -228,15 +228,15 @@ namespace TELRERIX
 
             {
                 var button = new Button();
-                button.Location = new System.Drawing.Point(sx, sy);
+                button.Location = new System.Drawing.Point(x, y);
                 button.Text = "Submit";
-                button.Click += new EventHandler(b_Click);
+                button.Click += new EventHandler(OnSubmitButtonClick);
 
                 button.Margin = new Padding(button.Margin.Left, button.Margin.Top, button.Margin.Right, button.Margin.Bottom + 5);
 
                 panel1.Controls.Add(button);
                 submitbutton = button;
-                boty = sy + dify;
+                boty = y + ystep;
             }
 
             Refresh();
@@ -342,34 +342,34 @@ namespace TELRERIX
             base.OnKeyDown(e);
         }
 
-        void b1_Click(object sender, EventArgs e)
+        void OnAddDatasheetButtonClick(object sender, EventArgs e)
         {
             TextBox textBox = (TextBox)controls["ptD"];
 
-            OpenFileDialog of = new OpenFileDialog();
-            if (of.ShowDialog() == DialogResult.OK)
+            OpenFileDialog fd = new OpenFileDialog();
+            if (fd.ShowDialog() == DialogResult.OK)
                 using (WebClient client = new WebClient())
                 {
 
                     client.Credentials = new NetworkCredential("ftp-user", "<ftp-password>");
                     try
                     {
-                        FtpWebRequest request1 = (FtpWebRequest)FtpWebRequest.Create("ftp://parts-library.example/Datasheets/" + of.SafeFileName);
+                        FtpWebRequest request = (FtpWebRequest)FtpWebRequest.Create("ftp://parts-library.example/Datasheets/" + fd.SafeFileName);
 
-                        request1.Credentials = client.Credentials;
-                        request1.Method = WebRequestMethods.Ftp.GetFileSize;
+                        request.Credentials = client.Credentials;
+                        request.Method = WebRequestMethods.Ftp.GetFileSize;
 
                         try
                         {
 
-                            FtpWebResponse response = (FtpWebResponse)request1.GetResponse();
+                            FtpWebResponse response = (FtpWebResponse)request.GetResponse();
                             response.Close();
-                            var newfileName = string.Format("{0}{1}", Guid.NewGuid(), Path.GetExtension(of.FileName));
+                            var newFileName = string.Format("{0}{1}", Guid.NewGuid(), Path.GetExtension(fd.FileName));
 
-                            MessageBox.Show(newfileName);
+                            MessageBox.Show(newFileName);
 
-                            client.UploadFile("ftp://parts-library.example/Datasheets/" + newfileName, WebRequestMethods.Ftp.UploadFile, of.FileName);
-                            textBox.Text = "parts-library.example/TELRERIX/Datasheets/" + newfileName;
+                            client.UploadFile("ftp://parts-library.example/Datasheets/" + newFileName, WebRequestMethods.Ftp.UploadFile, fd.FileName);
+                            textBox.Text = "parts-library.example/TELRERIX/Datasheets/" + newFileName;
 
 
                         }
@@ -378,8 +378,8 @@ namespace TELRERIX
                             FtpWebResponse response = (FtpWebResponse)ex.Response;
                             if (response.StatusCode == FtpStatusCode.ActionNotTakenFileUnavailable)
                             {
-                                client.UploadFile("ftp://parts-library.example/Datasheets/" + of.SafeFileName, WebRequestMethods.Ftp.UploadFile, of.FileName);
-                                textBox.Text = "parts-library.example/TELRERIX/Datasheets/" + of.SafeFileName;
+                                client.UploadFile("ftp://parts-library.example/Datasheets/" + fd.SafeFileName, WebRequestMethods.Ftp.UploadFile, fd.FileName);
+                                textBox.Text = "parts-library.example/TELRERIX/Datasheets/" + fd.SafeFileName;
                             }
                             else
                             {
@@ -397,13 +397,13 @@ namespace TELRERIX
         }
 
 
-        void b_Click(object sender, EventArgs e)
+        void OnSubmitButtonClick(object sender, EventArgs e)
         {
             DateTime dateValue = DateTime.Now;
-            string utcDateString = dateValue.ToString("yyyy-MM-dd H:mm:ss");
+            string dateString = dateValue.ToString("yyyy-MM-dd H:mm:ss");
 
             var tb = new TextBox();
-            tb.Text = utcDateString;
+            tb.Text = dateString;
             controls["ReqDate"] = tb;
 
             tb = new TextBox();
@@ -423,7 +423,7 @@ namespace TELRERIX
             controls["ReqOrigin"] = tb;
 
             var SqlCmd = "INSERT INTO podrequests (";
-            var SqlCmd1 = ") VALUES (";
+            var SqlValues = ") VALUES (";
 
             var i = 1;
             int count = controls.Count;
@@ -432,29 +432,29 @@ namespace TELRERIX
             {
                 SqlCmd = SqlCmd + pair.Key;
                 if (pair.Value.GetType() == typeof(TextBox))
-                    SqlCmd1 = SqlCmd1 + "'" + (((TextBox)pair.Value).Text ?? "").Replace("'", "''") + "'";
+                    SqlValues = SqlValues + "'" + (((TextBox)pair.Value).Text ?? "").Replace("'", "''") + "'";
 
                 if (pair.Value.GetType() == typeof(CheckBox))
-                    SqlCmd1 = SqlCmd1 + "'" + (((CheckBox)pair.Value).Checked ? "YES" : "NO") + "'";
+                    SqlValues = SqlValues + "'" + (((CheckBox)pair.Value).Checked ? "YES" : "NO") + "'";
 
                 if (pair.Value.GetType() == typeof(ComboBox))
-                    SqlCmd1 = SqlCmd1 + "'" + (((ComboBox)pair.Value).Text ?? "").Replace("'", "''") + "'";
+                    SqlValues = SqlValues + "'" + (((ComboBox)pair.Value).Text ?? "").Replace("'", "''") + "'";
 
                 // A dropped or pasted screenshot is sent as an image file; its address is the value
                 if (pair.Value.GetType() == typeof(PictureBox))
-                    SqlCmd1 = SqlCmd1 + "'" + FormServiceRequest.uploadimage((PictureBox)pair.Value).Replace("'", "''") + "'";
+                    SqlValues = SqlValues + "'" + FormServiceRequest.uploadimage((PictureBox)pair.Value).Replace("'", "''") + "'";
 
                 if (i != count)
                 {
                     SqlCmd = SqlCmd + ",";
-                    SqlCmd1 = SqlCmd1 + ",";
+                    SqlValues = SqlValues + ",";
                 }
 
                 i++;
 
             }
 
-            SqlCmd = SqlCmd + SqlCmd1 + ")";
+            SqlCmd = SqlCmd + SqlValues + ")";
 
             SqlCommandText = SqlCmd;
 
